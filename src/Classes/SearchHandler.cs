@@ -21,6 +21,8 @@ public class SearchHandler : IHttpHandler, IRequiresSessionState
         { "SearchProdISINNumber", "select distinct Equity_ISIN, Equity_ISIN from Master_Equity where Equity_ISIN ilike @q order by 1 limit 20" },
         { "SearchBySettlement", "select Settlements_ID, Settlements_Number || '[' || Settlements_TypeSuffix || ']' from Master_Settlements where Settlements_ExchangeSegmentID = cast(@exchangesegment as int) and Settlements_Number || Settlements_TypeSuffix ilike @q order by Settlements_Number desc limit 20" },
         { "SearchEquityTicker", "select Equity_SeriesID, Equity_TickerSymbol || ' [' || Equity_Series || ']' from Master_Equity where Equity_TickerSymbol ilike @q order by 2 limit 20" },
+        { "SearchDPAccounts", "select DPAccounts_ID || '~' || DPAccounts_DPID || '~' || DPAccounts_ClientID || '~' || coalesce(DPAccounts_CMBPID, ''), DPAccounts_ShortName || ' [' || DPAccounts_DPID || DPAccounts_ClientID || ']' from Master_DPAccounts where DPAccounts_CompanyID = @company and DPAccounts_ShortName || DPAccounts_DPID || DPAccounts_ClientID ilike @q order by 2 limit 20" },
+        { "SearchBankName", "select bnk_bankName, bnk_bankName || ' - ' || coalesce(bnk_branchName, '') from tbl_master_Bank where bnk_bankName ilike @q order by 2 limit 20" },
     };
 
     public bool IsReusable

@@ -73,6 +73,9 @@ class ListenerWorkerRequest : SimpleWorkerRequest
     public override string GetHttpVerbName() { return context.Request.HttpMethod; }
     public override string GetRawUrl() { return context.Request.RawUrl; }
     public override string GetUriPath() { return context.Request.Url.AbsolutePath; }
+    public override string GetFilePath() { return context.Request.Url.AbsolutePath; }
+    public override string GetPathInfo() { return ""; }
+    public override string GetFilePathTranslated() { return MapPath(GetFilePath()); }
     public override string GetQueryString() { return context.Request.Url.Query.TrimStart('?'); }
     public override string GetRemoteAddress() { return context.Request.RemoteEndPoint.Address.ToString(); }
     public override int GetLocalPort() { return context.Request.LocalEndPoint.Port; }

@@ -1,0 +1,6 @@
+namespace ExportCSV.Classes
+{
+    public class ClsSQLCSV
+    {
+    }
+}
