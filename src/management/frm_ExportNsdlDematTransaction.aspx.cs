@@ -1840,7 +1840,7 @@ public partial class management_frm_ExportNsdlDematTransaction : System.Web.UI.P
             aa = aa.Replace("</Table1>", "");
             aa = aa.Replace("<Table1>", "");
             aa = aa.Replace("<?xml version=\"1.0\" standalone=\"yes\"?>", "");
-            aa = aa.Replace("\r\n", "");
+            aa = aa.Replace(Environment.NewLine, "");
             aa = aa.Replace(" xml:space=\"preserve\"", "");
         }
 

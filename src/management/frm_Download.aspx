@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="frm_Download.aspx.cs" Inherits="management_frm_Download" %>
