@@ -88,7 +88,7 @@ public class management_frmFundFilesFO : System.Web.UI.Page, System.Web.SessionS
                         cannotParse = string.Empty;
 
                         string FilePath1 = Path.GetFullPath(BK01File.PostedFile.FileName);
-                        string FilePath2 = Path.GetFullPath(BK02File.PostedFile.FileName);
+                        string FilePath2 = Path.GetFileName(BK02File.PostedFile.FileName);
 
                         //Place the file into the folder and get the file path
                         BK01FileName = Path.GetFileName(BK01File.PostedFile.FileName);

@@ -191,6 +191,7 @@ public class management_sttcmiframe_MCXSX : System.Web.UI.Page, System.Web.Sessi
         if (File.Exists(Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName)))
         {
             File.Delete(Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName));
+        }
             path = string.Empty;
             path1 = string.Empty;
             FileName = string.Empty;
@@ -233,7 +234,6 @@ public class management_sttcmiframe_MCXSX : System.Web.UI.Page, System.Web.Sessi
 
 
             Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Import Successfully!');</script>");
-        }
 
 
         #endregion
