@@ -1,0 +1,7 @@
+public partial class management_CorporateActionAdjChangeBonusSplit
+{
+    protected global::System.Web.UI.WebControls.TextBox txtAsset_hidden;
+    protected global::DevExpress.Web.ASPxEditors.ASPxTextBox txtAdjFact;
+    protected global::DevExpress.Web.ASPxEditors.ASPxDateEdit DtExDate;
+    protected global::DevExpress.Web.ASPxEditors.ASPxComboBox dllGenerate;
+}
