@@ -1,0 +1,89 @@
+// Stand-in for the DevExpress web controls: the callback panel and the popup (plain divs with child controls).
+using System;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using DevExpress.Web.ASPxClasses;
+
+namespace DevExpress.Web.ASPxCallbackPanel
+{
+    public class ASPxCallbackPanel : Panel, IPostBackEventHandler
+    {
+        ClientSideEvents events = new ClientSideEvents();
+        bool callback;
+
+        public string ClientInstanceName { get; set; }
+
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        public ClientSideEvents ClientSideEvents
+        {
+            get { return events; }
+        }
+
+        public event CallbackEventHandlerBase Callback;
+
+        public void RaisePostBackEvent(string eventArgument)
+        {
+            callback = true;
+            if (Callback != null)
+            {
+                Callback(this, new CallbackEventArgsBase(eventArgument.Length > 1 ? eventArgument.Substring(2) : ""));
+            }
+        }
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            DxClient.Register(this, ClientInstanceName, false, null, events, callback);
+        }
+    }
+}
+
+namespace DevExpress.Web.ASPxPopupControl
+{
+    public class ASPxPopupControl : Panel
+    {
+        ClientSideEvents events = new ClientSideEvents();
+
+        public string ClientInstanceName { get; set; }
+
+        public string HeaderText { get; set; }
+
+        public bool ShowOnPageLoad { get; set; }
+
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        public ClientSideEvents ClientSideEvents
+        {
+            get { return events; }
+        }
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            DxClient.Register(this, ClientInstanceName, false, null, events, false);
+        }
+
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            base.AddAttributesToRender(writer);
+            writer.AddStyleAttribute("position", "fixed");
+            writer.AddStyleAttribute("top", "20%");
+            writer.AddStyleAttribute("left", "30%");
+            writer.AddStyleAttribute("background", "white");
+            writer.AddStyleAttribute("border", "1px solid black");
+            writer.AddStyleAttribute("padding", "8px");
+            writer.AddStyleAttribute(HtmlTextWriterStyle.Display, ShowOnPageLoad ? "block" : "none");
+        }
+
+        protected override void RenderContents(HtmlTextWriter writer)
+        {
+            if (!string.IsNullOrEmpty(HeaderText))
+            {
+                writer.RenderBeginTag(HtmlTextWriterTag.B);
+                writer.WriteEncodedText(HeaderText);
+                writer.RenderEndTag();
+                writer.WriteBreak();
+            }
+            base.RenderContents(writer);
+        }
+    }
+}
