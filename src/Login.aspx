@@ -17,7 +17,7 @@
         <li><a href="management/Frm_INEXTRADES.aspx">Trade file import</a></li>
         <li><a href="management/TradechangeCLD.aspx">Trade-change (CLD) file</a></li>
         <li><a href="management/BSE/UCCUpload.aspx">UCC upload file</a></li>
-        <li><a href="management/frmDematAddNew.aspx?id=ADD&amp;type=C">Demat opening stock</a></li>
+        <li><a href="management/frmDematAddNew.aspx?id=ADD&amp;type=C&amp;ac=1">Demat opening stock</a></li>
         <li><a href="management/frm_ExportNsdlDematTransaction.aspx">Demat batch export</a></li>
         <li><a href="management/frmupdateissuecapitaliframe.aspx">Issued-capital import</a></li>
         <li><a href="management/frmFundFilesFO.aspx">F&amp;O fund files import</a></li>

@@ -21,9 +21,7 @@ public class TradeChangeTests
     [Fact]
     public void ChangedTradesGiveFileAndDownloadMarksThem()
     {
-        Site.Sql("insert into tbl_master_companyExchange (exch_internalId, exch_compId, exch_exchId, exch_segmentId, exch_membershipType, exch_TMCode)"
-            + " overriding system value values (1, 'COR0000001', '1', 'CM', 'NSE', '90123') on conflict do nothing;"
-            + "delete from tbl_master_contact where cnt_internalId in ('CLD9051', 'CLD9052');"
+        Site.Sql("delete from tbl_master_contact where cnt_internalId in ('CLD9051', 'CLD9052');"
             + "insert into tbl_master_contact (cnt_internalId, cnt_UCC) values ('CLD9051', 'U9051'), ('CLD9052', 'U9052');"
             + "delete from Master_Equity where Equity_SeriesID = 905021;"
             + "insert into Master_Equity (Equity_SeriesID, Equity_TickerSymbol, Equity_Series) values (905021, 'CLDSCRIP', 'EQ');"

@@ -33,7 +33,7 @@ public class SignIn : System.Web.UI.Page
         Session["FinYearStart"] = Convert.ToDateTime(row["user_finyearstart"]).ToShortDateString();
         Session["FinYearEnd"] = Convert.ToDateTime(row["user_finyearend"]).ToShortDateString();
         Session["usersegid"] = row["user_segment"].ToString();
-        Session["userlastsegment"] = row["user_segmentname"].ToString();
+        Session["userlastsegment"] = row["user_lastsegment"].ToString();
         Session["ExchangeSegmentID"] = row["user_exchangesegmentid"].ToString();
         Session["LastSettNo"] = row["user_settno"].ToString();
         Session["LCKTRADE"] = Convert.ToDateTime(row["user_lcktrade"]).ToShortDateString();
