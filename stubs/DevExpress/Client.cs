@@ -21,13 +21,7 @@ namespace DevExpress.Web.ASPxClasses
 
     public class ClientSideEvents
     {
-        public string Init { get; set; }
         public string EndCallback { get; set; }
-        public string SelectedIndexChanged { get; set; }
-        public string ValueChanged { get; set; }
-        public string Click { get; set; }
-        public string KeyUp { get; set; }
-        public string LostFocus { get; set; }
     }
 
     public static class DxClient
@@ -36,15 +30,10 @@ namespace DevExpress.Web.ASPxClasses
 PerformCallback:function(a){__doPostBack(u,'C:'+(a==null?'':a))},
 GetValue:function(){return e.value},SetValue:function(v){e.value=v==null?'':v},
 GetText:function(){return e.tagName=='SELECT'?(e.selectedIndex<0?'':e.options[e.selectedIndex].text):e.value},SetText:function(v){e.value=v},
-GetSelectedIndex:function(){return e.selectedIndex},SetSelectedIndex:function(i){e.selectedIndex=i},
-GetEnabled:function(){return !e.disabled},SetEnabled:function(b){e.disabled=!b},Focus:function(){e.focus()},GetMainElement:function(){return e},
-GetVisible:function(){return e.style.display!='none'},SetVisible:function(b){e.style.display=b?'':'none'},
-Show:function(){e.style.display='block'},Hide:function(){e.style.display='none'},
-GetDate:function(){var d=new Date(e.value);return isNaN(d)?null:d},SetDate:function(d){e.value=d?(d.getMonth()+1)+'/'+d.getDate()+'/'+d.getFullYear():''}};
-for(var k in p)o[k]=p[k];window[n]=o;var m={SelectedIndexChanged:'change',ValueChanged:'change',Click:'click',KeyUp:'keyup',LostFocus:'blur'};
-for(var k in ev)if(m[k])(function(f,k){e.addEventListener(m[k],function(x){var a={processOnServer:true};f(o,a);if(k=='Click'&&!a.processOnServer)x.preventDefault()})})(ev[k],k);
-if(ap)e.addEventListener(e.tagName=='SELECT'?'change':'click',function(x){x.preventDefault();__doPostBack(u,'')});
-if(ev.Init)ev.Init(o,{});if(cb&&ev.EndCallback)ev.EndCallback(o,{});return o}";
+Show:function(){e.style.display='block'},Hide:function(){e.style.display='none'}};
+for(var k in p)o[k]=p[k];window[n]=o;
+if(ap)e.addEventListener('change',function(){__doPostBack(u,'')});
+if(cb&&ev.EndCallback)ev.EndCallback(o,{});return o}";
 
         public static void Register(Control c, string name, bool autoPostBack, IDictionary<string, object> props, ClientSideEvents events, bool callback)
         {
@@ -64,18 +53,7 @@ if(ev.Init)ev.Init(o,{});if(cb&&ev.EndCallback)ev.EndCallback(o,{});return o}";
                     p.Append(p.Length > 1 ? "," : "").Append(Js(kv.Key)).Append(':').Append(Js(kv.Value));
                 }
             }
-            StringBuilder ev = new StringBuilder("{");
-            if (events != null)
-            {
-                foreach (System.Reflection.PropertyInfo pi in typeof(ClientSideEvents).GetProperties())
-                {
-                    string f = (string)pi.GetValue(events, null);
-                    if (!string.IsNullOrEmpty(f))
-                    {
-                        ev.Append(ev.Length > 1 ? "," : "").Append(pi.Name).Append(':').Append(f);
-                    }
-                }
-            }
+            string ev = events == null || string.IsNullOrEmpty(events.EndCallback) ? "{" : "{EndCallback:" + events.EndCallback;
             string script = "dxObj(" + Js(string.IsNullOrEmpty(name) ? c.ClientID : name) + "," + Js(c.ClientID) + "," + Js(c.UniqueID) + ","
                 + (autoPostBack ? "1" : "0") + "," + p + "}," + ev + "}," + (callback ? "1" : "0") + ");";
             if (ajax)

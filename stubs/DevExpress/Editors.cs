@@ -22,8 +22,6 @@ namespace DevExpress.Web.ASPxEditors
     [ParseChildren(true), PersistChildren(false)]
     public abstract class ASPxEditBase : WebControl, IPostBackDataHandler
     {
-        ClientSideEvents events = new ClientSideEvents();
-
         public virtual object Value
         {
             get { return ViewState["v"]; }
@@ -33,14 +31,6 @@ namespace DevExpress.Web.ASPxEditors
         public string ClientInstanceName { get; set; }
 
         public bool AutoPostBack { get; set; }
-
-        [PersistenceMode(PersistenceMode.InnerProperty)]
-        public ClientSideEvents ClientSideEvents
-        {
-            get { return events; }
-        }
-
-        public event EventHandler ValueChanged;
 
         protected abstract string PostedText { get; }
 
@@ -55,16 +45,12 @@ namespace DevExpress.Web.ASPxEditors
 
         public virtual void RaisePostDataChangedEvent()
         {
-            if (ValueChanged != null)
-            {
-                ValueChanged(this, EventArgs.Empty);
-            }
         }
 
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
-            DxClient.Register(this, ClientInstanceName, AutoPostBack, null, events, false);
+            DxClient.Register(this, ClientInstanceName, AutoPostBack, null, null, false);
         }
 
         protected override void Render(HtmlTextWriter writer)
@@ -94,18 +80,6 @@ namespace DevExpress.Web.ASPxEditors
         protected override void LoadPosted(string text)
         {
             Text = text;
-        }
-    }
-
-    public class ASPxMemo : ASPxTextBox
-    {
-        protected override void Render(HtmlTextWriter writer)
-        {
-            AddAttributesToRender(writer);
-            writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
-            writer.RenderBeginTag(HtmlTextWriterTag.Textarea);
-            writer.WriteEncodedText(Text);
-            writer.RenderEndTag();
         }
     }
 
@@ -241,7 +215,6 @@ namespace DevExpress.Web.ASPxEditors
 
         public override void RaisePostDataChangedEvent()
         {
-            base.RaisePostDataChangedEvent();
             if (SelectedIndexChanged != null)
             {
                 SelectedIndexChanged(this, EventArgs.Empty);
@@ -265,8 +238,6 @@ namespace DevExpress.Web.ASPxEditors
     [ParseChildren(true), PersistChildren(false)]
     public class ASPxButton : WebControl, IPostBackDataHandler, IPostBackEventHandler
     {
-        ClientSideEvents events = new ClientSideEvents();
-
         public ASPxButton()
         {
             AutoPostBack = true;
@@ -277,12 +248,6 @@ namespace DevExpress.Web.ASPxEditors
         public bool AutoPostBack { get; set; }
 
         public string ClientInstanceName { get; set; }
-
-        [PersistenceMode(PersistenceMode.InnerProperty)]
-        public ClientSideEvents ClientSideEvents
-        {
-            get { return events; }
-        }
 
         public event EventHandler Click;
 
@@ -307,7 +272,7 @@ namespace DevExpress.Web.ASPxEditors
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
-            DxClient.Register(this, ClientInstanceName, false, null, events, false);
+            DxClient.Register(this, ClientInstanceName, false, null, null, false);
         }
 
         protected override void Render(HtmlTextWriter writer)

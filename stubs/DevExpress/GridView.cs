@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Data;
-using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.UI;

@@ -42,24 +42,12 @@ namespace DevExpress.Web.ASPxPopupControl
 {
     public class ASPxPopupControl : Panel
     {
-        ClientSideEvents events = new ClientSideEvents();
-
         public string ClientInstanceName { get; set; }
-
-        public string HeaderText { get; set; }
-
-        public bool ShowOnPageLoad { get; set; }
-
-        [PersistenceMode(PersistenceMode.InnerProperty)]
-        public ClientSideEvents ClientSideEvents
-        {
-            get { return events; }
-        }
 
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
-            DxClient.Register(this, ClientInstanceName, false, null, events, false);
+            DxClient.Register(this, ClientInstanceName, false, null, null, false);
         }
 
         protected override void AddAttributesToRender(HtmlTextWriter writer)
@@ -70,20 +58,7 @@ namespace DevExpress.Web.ASPxPopupControl
             writer.AddStyleAttribute("left", "30%");
             writer.AddStyleAttribute("background", "white");
             writer.AddStyleAttribute("border", "1px solid black");
-            writer.AddStyleAttribute("padding", "8px");
-            writer.AddStyleAttribute(HtmlTextWriterStyle.Display, ShowOnPageLoad ? "block" : "none");
-        }
-
-        protected override void RenderContents(HtmlTextWriter writer)
-        {
-            if (!string.IsNullOrEmpty(HeaderText))
-            {
-                writer.RenderBeginTag(HtmlTextWriterTag.B);
-                writer.WriteEncodedText(HeaderText);
-                writer.RenderEndTag();
-                writer.WriteBreak();
-            }
-            base.RenderContents(writer);
+            writer.AddStyleAttribute(HtmlTextWriterStyle.Display, "none");
         }
     }
 }
