@@ -348,6 +348,7 @@ namespace DevExpress.Web.ASPxGridView
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
+            Page.RegisterRequiresPostBack(this);
             ASPxGridViewClientJSPropertiesEventArgs args = new ASPxGridViewClientJSPropertiesEventArgs { Properties = jsProperties };
             if (CustomJSProperties != null)
             {
@@ -428,10 +429,6 @@ namespace DevExpress.Web.ASPxGridView
                 empty.Cells.Add(new TableCell { Text = "No data to display", ColumnSpan = Math.Max(cols.FindAll(c => c.Shown).Count, 1) });
                 grid.Rows.Add(empty);
             }
-            writer.AddAttribute(HtmlTextWriterAttribute.Type, "hidden");
-            writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
-            writer.RenderBeginTag(HtmlTextWriterTag.Input);
-            writer.RenderEndTag();
             grid.RenderControl(writer);
         }
     }

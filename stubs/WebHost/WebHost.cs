@@ -18,13 +18,9 @@ public class WebHost : MarshalByRefObject
         {
             // The runtime unloads the application when its files change: start it again.
             WebHost host = (WebHost)ApplicationHost.CreateApplicationHost(typeof(WebHost), "/", root);
-            try
-            {
-                host.Listen(port);
-            }
-            catch (AppDomainUnloadedException)
-            {
-            }
+            ManualResetEvent unloaded = new ManualResetEvent(false);
+            host.Listen(port, unloaded);
+            unloaded.WaitOne();
         }
     }
 
@@ -33,26 +29,33 @@ public class WebHost : MarshalByRefObject
         return null;
     }
 
-    public void Listen(int port)
+    public void Listen(int port, ManualResetEvent unloaded)
     {
         HttpListener listener = new HttpListener();
         listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         listener.Start();
-        AppDomain.CurrentDomain.DomainUnload += delegate { listener.Close(); };
-        try
+        AppDomain.CurrentDomain.DomainUnload += delegate
         {
-            while (true)
+            listener.Close();
+            unloaded.Set();
+        };
+        new Thread(delegate ()
+        {
+            try
             {
-                HttpListenerContext context = listener.GetContext();
-                ThreadPool.QueueUserWorkItem(delegate { HttpRuntime.ProcessRequest(new ListenerWorkerRequest(context)); });
+                while (true)
+                {
+                    HttpListenerContext context = listener.GetContext();
+                    ThreadPool.QueueUserWorkItem(delegate { HttpRuntime.ProcessRequest(new ListenerWorkerRequest(context)); });
+                }
             }
-        }
-        catch (HttpListenerException)
-        {
-        }
-        catch (ObjectDisposedException)
-        {
-        }
+            catch (HttpListenerException)
+            {
+            }
+            catch (ObjectDisposedException)
+            {
+            }
+        }) { IsBackground = true }.Start();
     }
 }
 
