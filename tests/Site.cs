@@ -108,7 +108,7 @@ public class Site
         {
             string name = Attribute(area.Groups[1].Value, "name");
             if (name != null)
-                fields[name] = WebUtility.HtmlDecode(area.Groups[2].Value);
+                fields[name] = WebUtility.HtmlDecode(Regex.Replace(area.Groups[2].Value, "^\r?\n", ""));
         }
         return fields;
     }
