@@ -5,11 +5,16 @@ create or replace function demat_code(tt varchar) returns varchar language sql a
 select case tt when 'Intra-Depository' then '904' when 'PoolToPool Intra-DP' then '906' when 'Inter-Depository' then '925'
   when 'Early PayIn' then '934' when 'InterSettlement' then '912' else '905' end $$;
 
+-- Batch numbers are kept per DP, as the files are named: the instructions of every account of the account's DP.
+create or replace function demat_dp_rows(accid int) returns setof Trans_DematTransactions language sql as $$
+select t.* from Trans_DematTransactions t join Master_DPAccounts a on a.DPAccounts_ID::varchar = t.DematTransactions_OwnAccountS
+where a.DPAccounts_DPID = (select DPAccounts_DPID from Master_DPAccounts where DPAccounts_ID = accid) $$;
+
 create or replace function demat_mark(accid int, param_batch varchar, batch_num varchar, kind varchar, execdate timestamp,
   s_mi varchar, s_intra varchar, s_pp varchar, s_inter varchar, s_is varchar) returns int language plpgsql as $$
 declare n int;
 begin
-  if exists (select 1 from Trans_DematTransactions where DematTransactions_OwnAccountS = accid::varchar and DematTransactions_BatchNumber = batch_num) then
+  if exists (select 1 from demat_dp_rows(accid) where DematTransactions_BatchNumber = batch_num) then
     return -1;
   end if;
   update Trans_DematTransactions set DematTransactions_BatchNumber = batch_num, DematTransactions_BatchType = kind, DematTransactions_ExecDate = execdate,
@@ -56,7 +61,7 @@ begin
   return next d; return next h; return next t;
 end $$;
 
--- CDSL file: combined CDAS and EASIEST answer the header (FileName: DP code, batch, count, date, operator[~BO id]) and <TP>-tagged details;
+-- CDSL file: combined CDAS and EASIEST answer the header (FileName: DP code, batch, count, date, operator[~BO id for the transactions' EASIEST]) and <TP>-tagged details;
 -- the others answer trailer (99), details (02), header (01), file name, which the page writes from the third to the first.
 create or replace function demat_cdsl(kind varchar, combined boolean, accid int, tp varchar, execdate timestamp, param_batch varchar, batch_num varchar,
   slip varchar, operatorid varchar, create_datetime timestamp) returns setof refcursor language plpgsql as $$
@@ -67,7 +72,7 @@ begin
   select * into a from Master_DPAccounts where DPAccounts_ID = accid;
   hd := substr(a.DPAccounts_DPID, 3, 6) || lpad(batch_num, 5, '0') || lpad(n::text, 5, '0') || to_char(create_datetime, 'DDMMYYYY') || coalesce(operatorid, '');
   if combined then
-    open h for select hd || case when kind like '%EASIEST' then '~' || a.DPAccounts_DPID || a.DPAccounts_ClientID else '' end as "FileName";
+    open h for select hd || case when kind = 'CDSL-EASIEST' then '~' || a.DPAccounts_DPID || a.DPAccounts_ClientID else '' end as "FileName";
     open d for select tp as "TP", a.DPAccounts_DPID || a.DPAccounts_ClientID as "BOID", DematTransactions_DPIDT || DematTransactions_ClientIDT as "CtrBOID",
       DematTransactions_ISIN as "ISIN", DematTransactions_Quantity::numeric(18,3)::varchar as "Qty", to_char(execdate, 'DDMMYYYY') as "ExecDt",
       DematTransactions_SlipNumber as "SlipNo" from demat_rows(accid, batch_num);
@@ -94,7 +99,7 @@ begin
     from Trans_DematTransactions where DematTransactions_OwnAccountS = accid::varchar and DematTransactions_Date::date = transdate::date
       and DematTransactions_Type = case when type = '2' then 'POA' else 'TR' end
     order by DematTransactions_ID;
-  open b for select coalesce(max(DematTransactions_BatchNumber::int), 0) + 1 as "NextBatch" from Trans_DematTransactions where DematTransactions_OwnAccountS = accid::varchar;
+  open b for select coalesce(max(DematTransactions_BatchNumber::int), 0) + 1 as "NextBatch" from demat_dp_rows(accid);
   open t for select DPAccounts_AccountType from Master_DPAccounts where DPAccounts_ID = accid;
   return next g; return next b; return next t;
 end $$;

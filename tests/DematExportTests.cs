@@ -26,7 +26,7 @@ public class DematExportTests
     static string Export(Site site, int id, string dp, string trans, Dictionary<string, string> more)
     {
         Dictionary<string, string> f = new Dictionary<string, string> { { "hidBatchToGenerate", (id * 10 + 1) + "~" + dp + "~Intra-Depository~2026001," + (id * 10 + 2) + "~" + dp + "~Inter-Depository~2026001," },
-            { "hidTransactionBatch", "Intra-Depository-" + dp }, { "hidNewBatchNum", id.ToString() }, { "bt", "rbtnNewBatch" }, { "txtBatch", id.ToString() }, { "ddlTrans", trans }, { "btnExport", "Export" } };
+            { "hidTransactionBatch", "Intra-Depository-" + dp }, { "hidNewBatchNum", id.ToString() }, { "bt", "rbtnNewBatch" }, { "txtBatch", id.ToString() }, { "hidAccId", id.ToString() }, { "ddlTrans", trans }, { "btnExport", "Export" } };
         foreach (var m in more) f[m.Key] = m.Value;
         return site.Post("/management/frm_ExportNsdlDematTransaction.aspx", f);
     }
@@ -45,7 +45,8 @@ public class DematExportTests
     [Fact]
     public void NsdlBatchSummaryExportDownloadAndBatchExists()
     {
-        Site site = Show(9101, "IN300126", "10000001", "TR", "1");
+        Site.Sql("delete from Trans_DematTransactions where DematTransactions_OwnAccountS = '9104'");
+        Site site = Show(9101, "IN300128", "10000001", "TR", "1");
         Assert.Contains("91012~NSDL~Inter-Depository~2026001", site.Html);
         Assert.Contains("INE002A01018", site.Html);
         Assert.Matches("value=\"1\"[^>]*name=\"txtNextBatch\"", site.Html);
@@ -54,20 +55,30 @@ public class DematExportTests
         Assert.Contains("Download()", html);
         string[] lines = Download(site).Split(new[] { "\r\n", "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
         Assert.Equal(4, lines.Length);
-        Assert.StartsWith("01IN300126" + "09101" + "00002", lines[0]);
+        Assert.StartsWith("01IN300128" + "09101" + "00002", lines[0]);
         Assert.StartsWith("0209101" + "00001" + "904" + "10000001" + "INE001A01036" + "000000000100000", lines[1]);
         Assert.EndsWith("0000000123", lines[1]);
         Assert.StartsWith("0209101" + "00002" + "925", lines[2]);
         Assert.Equal("9900002", lines[3]);
         DataTable rec = Recorded(9101);
-        Assert.Equal("IN300126", rec.Rows[0][1]);
+        Assert.Equal("IN300128", rec.Rows[0][1]);
         Assert.StartsWith("Trn_9101_1_", rec.Rows[0][0].ToString());
 
         Assert.Contains("BatchExists()", Export(site, 9101, "NSDL", "1", new Dictionary<string, string> { { "ddlselectfile", "NSDL" } }));
         Assert.Single(Recorded(9101).Rows);
 
-        site.Post("/management/frm_ExportNsdlDematTransaction.aspx", new Dictionary<string, string> { { "__EVENTTARGET", "gridSummary" }, { "__EVENTARGUMENT", "Select$0" } });
-        Assert.StartsWith("01IN300126", Encoding.UTF8.GetString(site.Body));
+        // Batch numbers are kept per DP: a second account of it gets the next one, an account of another DP may take the same.
+        Site second = Show(9104, "IN300128", "10000004", "TR", "1");
+        Assert.Matches("value=\"9102\"[^>]*name=\"txtNextBatch\"", second.Html);
+        Assert.Contains("BatchExists()", Export(second, 9104, "NSDL", "1", new Dictionary<string, string> { { "ddlselectfile", "NSDL" }, { "hidNewBatchNum", "9101" } }));
+        Export(second, 9104, "NSDL", "1", new Dictionary<string, string> { { "ddlselectfile", "NSDL" }, { "bt", "rbtnAvlBatch" }, { "hidNewBatchNum", "9102" } });
+        Assert.StartsWith("01IN300128" + "09102", Download(second));
+        Export(Show(9105, "IN300129", "10000005", "TR", "1"), 9105, "NSDL", "1", new Dictionary<string, string> { { "ddlselectfile", "NSDL" }, { "hidNewBatchNum", "9101" } });
+
+        foreach (Site s in new[] { site, second })
+            s.Post("/management/frm_ExportNsdlDematTransaction.aspx", new Dictionary<string, string> { { "__EVENTTARGET", "gridSummary" }, { "__EVENTARGUMENT", "Select$0" } });
+        Assert.StartsWith("01IN300128" + "09101", Encoding.UTF8.GetString(site.Body));
+        Assert.StartsWith("01IN300128" + "09102", Encoding.UTF8.GetString(second.Body));
     }
 
     [Fact]

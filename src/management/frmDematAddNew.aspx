@@ -3,6 +3,9 @@
 <head>
 <title>Demat Opening Stock</title>
 <script src="/js/common.js"></script>
+<script>
+var editwin = window;
+</script>
 </head>
 <body>
 <form id="form1" runat="server">
