@@ -8,10 +8,7 @@
 --   BK02 (payments):  DDMMYYYY date and 6-digit instrument no joined,Client Code,four fields not read,Amount
 --                     e.g. 15042026000456,UCC01,Client One,HDFC Bank,50100012345,HDFC0000001,1437.50
 -- MCX-SX STT (one heading line):  Trade Date (dd-mm-yyyy),Client Code,Taxable Value,STT   e.g. 15-04-2026,UCC01,100000,25
--- MCX-SX F&O closing rates (one heading line):
---   Trade Date (dd-mm-yyyy),Symbol,Expiry Date (dd-mm-yyyy),Strike Price,Option Type (FF/CE/PE),Close Price
---   e.g. 15-04-2026,USDINR,28-04-2026,0,FF,83.2525
--- STT and closing rates given again for the same date and client or contract replace the earlier rows.
+-- STT given again for the same date and client replaces the earlier rows.
 
 create or replace function file_lines(FilePath varchar) returns table(n bigint, f text[]) language sql as $$
     select n, string_to_array(l, ',') from regexp_split_to_table(replace(pg_read_file(FilePath), E'\r', ''), E'\n')
@@ -68,18 +65,5 @@ create or replace function import_stt_mcxcm(Module varchar, FilePath varchar, Mo
     i as (insert into Trans_STTMCXSX (STT_Date, STT_ClientCode, STT_TaxableValue, STT_Amount, STT_ExchangeSegment, STT_CompanyID,
               STT_CreateUser, STT_CreateDateTime)
           select dt, cl, tv, stt, ExcSegmt, ExchangeTrades_CompanyID, ModifyUser, now() from r returning 1)
-    select count(*) from i
-$$;
-
-create or replace function import_mcxsxfoclosingrates(Module varchar, FilePath varchar, ModifyUser int)
-returns table(imported bigint) language sql as $$
-    with r as (select to_date(trim(f[1]), 'DD-MM-YYYY') dt, upper(trim(f[2])) sym, to_date(trim(f[3]), 'DD-MM-YYYY') ex,
-                   trim(f[4])::numeric strike, upper(trim(f[5])) opt, trim(f[6])::numeric px
-               from file_lines(FilePath) where n > 1),
-    d as (delete from Trans_MCXSXFOClosingRates t using r where ClosingRates_Date = r.dt and ClosingRates_Symbol = r.sym
-          and ClosingRates_ExpiryDate = r.ex and ClosingRates_StrikePrice = r.strike and ClosingRates_OptionType = r.opt),
-    i as (insert into Trans_MCXSXFOClosingRates (ClosingRates_Date, ClosingRates_Symbol, ClosingRates_ExpiryDate,
-              ClosingRates_StrikePrice, ClosingRates_OptionType, ClosingRates_ClosePrice, ClosingRates_CreateUser, ClosingRates_CreateDateTime)
-          select dt, sym, ex, strike, opt, px, ModifyUser, now() from r returning 1)
     select count(*) from i
 $$;

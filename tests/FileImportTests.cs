@@ -39,6 +39,14 @@ public class FileImportTests
         site.PostFiles(page, Click("BtnSave", "Import"), Files("IXUpload", "IX150426.csv", ix, "ffIXUpload", "ffIX150426.csv", ff));
         Assert.Contains("Save all data successfully.", site.Html);
         Assert.Equal("ZZIC1 1000000 ZZIC2 2000000 ZZIC3 300", Scalar("select string_agg(IssuedCapital_Symbol || ' ' || IssuedCapital_Shares, ' ' order by 1) from Trans_IssuedCapital where IssuedCapital_Symbol like 'ZZIC%' and IssuedCapital_Date = '2026-04-15'"));
+
+        site.PostFiles(page, Click("BtnSave", "Import"), Files("IXUpload", "", "", "ffIXUpload", "ffIX170426.csv", "Symbol,Series,ISIN,Security Name,Issued Shares,Face Value\r\nZZIC4,EQ,INE000Z01044,Zz Four,400,1\r\n"));
+        Assert.Equal("ZZIC4", Scalar("select string_agg(IssuedCapital_Symbol, ' ') from Trans_IssuedCapital where IssuedCapital_Symbol like 'ZZIC%' and IssuedCapital_Date = '2026-04-17'"));
+        site.PostFiles(page, Click("BtnSave", "Import"), Files("IXUpload", "IX170426.aspx", ix, "ffIXUpload", "", ""));
+        Assert.Contains("InValid File Selection!", site.Html);
+        Assert.False(System.IO.File.Exists(System.IO.Path.Combine(Site.Root, "src", "ExportFiles", "Upload", "IX170426.aspx")));
+        site.PostFiles(page, Click("BtnSave", "Import"), Files("IXUpload", "IX.csv", ix, "ffIXUpload", "", ""));
+        Assert.Matches("id=\"lblMsgError\"[^>]*>[^<]+<", site.Html);
     }
 
     [Fact]
@@ -54,13 +62,19 @@ public class FileImportTests
             Files("BK01File", "F_BK01_150426.csv", "Date,Client,Instrument,Amount\r\n15-04-2026,ZZFU1,000123,25000.00\r\n",
                   "BK02File", "F_BK02_150426.csv", "Header\r\n15042026000456,ZZFU1,Zz,Bank,1,IFSC,1437.50\r\n"));
         Assert.Contains("Import Successfully!", site.Html);
+        site.PostFiles(page, new Dictionary<string, string> { { "BtnSave", "Import" } }, Files("BK01File", "", "", "BK02File", "", ""));
+        Assert.Contains("alert('Selected File Cannot Be Blank!')", site.Html);
+        site.PostFiles(page, new Dictionary<string, string> { { "BtnSave", "Import" } }, Files("BK01File", "F_BK01_160426.aspx", "Date\r\n", "BK02File", "", ""));
+        Assert.Contains("alert('InValid File Selection!')", site.Html);
+        site.PostFiles(page, new Dictionary<string, string> { { "BtnSave", "Import" } }, Files("BK01File", "F_BK01_160426.csv", "Date\r\n16-04-2026,ZZFU1,000789,abc\r\n", "BK02File", "", ""));
+        Assert.Matches(@"alert\('(?!Import Successfully)[^']+'\)", site.Html);
         Assert.Equal("2026-04-15 000123 25000.0000 0.0000 0|2026-04-15 000456 0.0000 1437.5000 0", Scalar("select string_agg(to_char(CashBank_InstrumentDate, 'YYYY-MM-DD') || ' ' || CashBank_InstrumentNumber || ' ' || CashBank_AmountDeposit || ' ' || CashBank_AmountWithdrawl || ' ' || CashBank_BRS, '|' order by CashBank_InstrumentNumber) from Trans_CashBank where CashBank_SubAccount = 'ZZFU1' and CashBank_MainAccount = 'ZZFB1' and CashBank_BankName = 'Zz Bank'"));
     }
 
     [Fact]
-    public void SttFileAndClosingRatesLand()
+    public void SttFileLandsAndReImportReplacesIt()
     {
-        Site.Sql("delete from Trans_STTMCXSX where STT_ClientCode = 'ZZSU1'; delete from Trans_MCXSXFOClosingRates where ClosingRates_Symbol = 'ZZUSDINR'");
+        Site.Sql("delete from Trans_STTMCXSX where STT_ClientCode = 'ZZSU1'");
         string page = "/management/sttcmiframe_MCXSX.aspx";
         Site site = Site.Start();
         site.Get(page);
@@ -71,9 +85,15 @@ public class FileImportTests
         Assert.Contains("STT File Imported Successfully!", site.Html);
         Assert.Equal("2026-04-15 100000.0000 25.0000", Scalar("select to_char(STT_Date, 'YYYY-MM-DD') || ' ' || STT_TaxableValue || ' ' || STT_Amount from Trans_STTMCXSX where STT_ClientCode = 'ZZSU1' and STT_CompanyID = 'COR0000001'"));
 
-        string rates = "Trade Date,Symbol,Expiry,Strike,Type,Close\r\n15-04-2026,ZZUSDINR,28-04-2026,0,FF,83.2525\r\n";
-        site.PostFiles(page, new Dictionary<string, string> { { "btnYes", "Import Closing Rates" }, { "hdfname", "cr150426.csv" } }, Files("MarketStatsSelectFile", "cr150426.csv", rates));
+        site.PostFiles(page, new Dictionary<string, string> { { "btnYes", "Re-import STT" }, { "hdfname", "stt150426.csv" } }, Files("MarketStatsSelectFile", "stt150426.csv", "Trade Date,Client,Taxable Value,STT\r\n15-04-2026,ZZSU1,200000,50\r\n"));
         Assert.Contains("Import Successfully!", site.Html);
-        Assert.Equal("2026-04-28 83.2525", Scalar("select to_char(ClosingRates_ExpiryDate, 'YYYY-MM-DD') || ' ' || ClosingRates_ClosePrice from Trans_MCXSXFOClosingRates where ClosingRates_Symbol = 'ZZUSDINR' and ClosingRates_Date = '2026-04-15'"));
+        Assert.Equal("1 50.0000", Scalar("select count(*) || ' ' || max(STT_Amount) from Trans_STTMCXSX where STT_ClientCode = 'ZZSU1' and STT_CompanyID = 'COR0000001'"));
+        Assert.False(System.IO.File.Exists(System.IO.Path.Combine(Site.Root, "src", "ExportFiles", "Upload", "stt150426.csv")));
+
+        site.PostFiles(page, Click("BtnSave", "Import STT"), Files("MarketStatsSelectFile", "stt160426.aspx", "Trade Date\r\n"));
+        Assert.Contains("alert('InValid File Selection!')", site.Html);
+        site.PostFiles(page, Click("BtnSave", "Import STT"), Files("MarketStatsSelectFile", "stt160426.csv", "Trade Date\r\n16-04-2026,ZZSU1,abc,1\r\n"));
+        Assert.Matches(@"alert\('(?!STT File Imported)[^']+'\)", site.Html);
+        Assert.False(System.IO.File.Exists(System.IO.Path.Combine(Site.Root, "src", "ExportFiles", "Upload", "stt160426.csv")));
     }
 }

@@ -60,7 +60,12 @@ public class Site
         foreach (KeyValuePair<string, string> field in Merge(fields))
             content.Add(new StringContent(field.Value), field.Key);
         foreach (KeyValuePair<string, Tuple<string, string>> file in files)
-            content.Add(new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes(file.Value.Item2)), file.Key, file.Value.Item1);
+        {
+            // the header set by hand, as a browser sends an empty file name for a file box left empty
+            ByteArrayContent part = new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes(file.Value.Item2));
+            part.Headers.ContentDisposition = new System.Net.Http.Headers.ContentDispositionHeaderValue("form-data") { Name = "\"" + file.Key + "\"", FileName = "\"" + file.Value.Item1 + "\"" };
+            content.Add(part);
+        }
         return Send(new HttpRequestMessage(HttpMethod.Post, url) { Content = content });
     }
 

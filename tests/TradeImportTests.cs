@@ -7,11 +7,11 @@ public class TradeImportTests
     const string Page = "/management/Frm_INEXTRADES.aspx";
     const string Head = "TradeNumber,TradeDate,ClientCode,Symbol,Series,BuySell,Quantity,Price,SettlementNumber,SettlementType\r\n";
 
-    static string Import(Site site, string kind, string mode, string csv)
+    static string Import(Site site, string kind, string mode, string csv, string name = "zzti_trades.csv")
     {
         site.Get(Page);
         return site.PostFiles(Page, new Dictionary<string, string> { { "ComboChooseFile", kind }, { "ComboReImpOrDel", mode }, { "BtnSave", "Save" } },
-            new Dictionary<string, Tuple<string, string>> { { "OFDSelectFile", Tuple.Create("zzti_trades.csv", csv) } });
+            new Dictionary<string, Tuple<string, string>> { { "OFDSelectFile", Tuple.Create(name, csv) } });
     }
 
     static string Trades()
@@ -59,5 +59,15 @@ public class TradeImportTests
         Assert.Equal("0", Site.Query("select count(*) from Trans_ExchangeTrades where ExchangeTrades_TradeNumber like 'ZZTE%'").Rows[0][0].ToString());
         Import(site, "1", "0", Head + "ZZTE1,bad-date,ZZTIU1\r\n");
         Assert.Contains("alert('ERROR: ", site.Html);
+    }
+
+    [Fact]
+    public void AFileOtherThanCsvOrTxtIsRefusedAndAFailedImportSaysWhy()
+    {
+        Site site = Site.Start();
+        Import(site, "1", "0", Head, "zzti_trades.aspx");
+        Assert.Contains("alert('InValid File Selection!')", site.Html);
+        Import(site, "1", "0", "", "");
+        Assert.Matches(@"alert\('[^']+'\)", site.Html);
     }
 }

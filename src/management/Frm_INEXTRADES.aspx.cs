@@ -63,18 +63,23 @@ public partial class management_Frm_INEXTRADES : System.Web.UI.Page, System.Web.
     #endregion
     protected void BtnSave_Click(object sender, EventArgs e)
     {
-
+        string savecsvpath = string.Empty;
         try
         {
             string FileExtension = Path.GetExtension(OFDSelectFile.FileName);
             string fileLocation = Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
             string FileName = Path.GetFileName(OFDSelectFile.PostedFile.FileName);
+            if (FileExtension.ToLower() != ".csv" && FileExtension.ToLower() != ".txt")
+            {
+                Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript19", "<script language='javascript'>alert('InValid File Selection!');</script>");
+                return;
+            }
 
             UploadPath = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
 
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
             FileInfo fileVar = new FileInfo(@UploadPath);
-            string savecsvpath = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
+            savecsvpath = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
            
             FFIXCSV = new FileInfo(@UploadPath);
             string[] strSplitArr = new string[8];
@@ -158,8 +163,8 @@ public partial class management_Frm_INEXTRADES : System.Web.UI.Page, System.Web.
                     if (oGenericMethod.CallGeneric_ScalerFunction_Int("GetGlobalSettingsValue", Session["UserSegID"].ToString() + "~GS_DEBUGSTATE") == 1)
                     {
                         string strCurdttmtxt = oDBEngine.GetDate().ToString("yyyyMMddHHmmss");
-                        string logFilepath = "../ExportFiles/ServerDebugging/Import_EDF_Trades" + strCurdttmtxt + ".txt";
-                        oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(strSplitArr, "Import_EDF_Trades"), logFilepath, false);
+                        string logFilepath = "../ExportFiles/ServerDebugging/" + SPName + strCurdttmtxt + ".txt";
+                        oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(strSplitArr, SPName), logFilepath, false);
                     }
 
 
@@ -224,8 +229,17 @@ public partial class management_Frm_INEXTRADES : System.Web.UI.Page, System.Web.
                 }
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            if (File.Exists(UploadPath))
+            {
+                File.Delete(UploadPath);
+            }
+            if (File.Exists(savecsvpath))
+            {
+                File.Delete(savecsvpath);
+            }
+            Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript20", "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "');</script>");
         }
     }
 

@@ -55,15 +55,18 @@ public class management_frmFundFilesFO : System.Web.UI.Page, System.Web.SessionS
         if (Session["userid"] == null)
         {
             Page.ClientScript.RegisterStartupScript(this.GetType(), "SighOff", "<script>SignOff();</script>");
-
+            return;
         }
 
         Page.ClientScript.RegisterStartupScript(this.GetType(), "heightL", "<script>height();</script>");
         dt2 = oDBEngine.GetDataTable("master_mainaccount", "MainAccount_AccountCode,MainAccount_AccountCode+' - '+MainAccount_Name+' ['+MainAccount_BankAcNumber+']' as AccountNumber", "mainaccount_bankcashtype='Bank' and mainaccount_bankaccounttype='Clearing' and mainaccount_bankcompany='" + HttpContext.Current.Session["LastCompany"].ToString().Replace("'", "''") + "' and  mainaccount_exchangesegment=" + HttpContext.Current.Session["usersegid"].ToString().Trim() + "");
-        ddlBank.DataSource = dt2;
-        ddlBank.DataTextField = "AccountNumber";
-        ddlBank.DataValueField = "MainAccount_AccountCode";
-        ddlBank.DataBind();
+        if (!IsPostBack)
+        {
+            ddlBank.DataSource = dt2;
+            ddlBank.DataTextField = "AccountNumber";
+            ddlBank.DataValueField = "MainAccount_AccountCode";
+            ddlBank.DataBind();
+        }
 
     }
 
@@ -95,6 +98,12 @@ public class management_frmFundFilesFO : System.Web.UI.Page, System.Web.SessionS
                         string Temp_FilePath = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + BK01FileName);
 
                         string Temp_FilePath1 = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + BK02FileName);
+
+                        if (Path.GetExtension(BK01FileName).ToLower() != ".csv" && Path.GetExtension(BK01FileName).ToLower() != ".txt")
+                        {
+                            Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript6", "<script language='javascript'>alert('InValid File Selection!');</script>");
+                            return;
+                        }
 
                         BK01File.PostedFile.SaveAs(Temp_FilePath);
                         path = System.IO.Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], BK01FileName);
@@ -208,20 +217,22 @@ public class management_frmFundFilesFO : System.Web.UI.Page, System.Web.SessionS
                             //Transfer Data from Trade File and Insert into The Cash-Bank directly
                             string cashBankData = oconverter.ConvertDataTableToXML(dtSel);
                             string connectmsg = ConfigurationManager.AppSettings["DBConnectionDefault"];
-                            SqlConnection con1 = new SqlConnection(connectmsg);
-                            con1.Open();
-                            SqlCommand cmd = new SqlCommand("xmlCashBankInsert", con1);
-                            cmd.CommandType = CommandType.StoredProcedure;
-                            // Add Parameters to the SqlCommand Object.
-                            cmd.Parameters.AddWithValue("@cashBankData", cashBankData);
-                            cmd.Parameters.AddWithValue("@createuser", Session["userid"].ToString());
-                            cmd.Parameters.AddWithValue("@finyear", Session["LastFinYear"].ToString());
-                            cmd.Parameters.AddWithValue("@compID", HttpContext.Current.Session["LastCompany"].ToString().Trim());
-                            cmd.Parameters.AddWithValue("@CashBankName", txtBank_hidden.Text.ToString());
-                            cmd.Parameters.AddWithValue("@TDate", Convert.ToDateTime(CashBank_InstrumentDate).ToString("yyyy-MM-dd"));
-                            cmd.Parameters.AddWithValue("@BRS", BRS);
-                            cmd.ExecuteNonQuery();
-                            con1.Close();
+                            using (SqlConnection con1 = new SqlConnection(connectmsg))
+                            {
+                                con1.Open();
+                                SqlCommand cmd = new SqlCommand("xmlCashBankInsert", con1);
+                                cmd.CommandType = CommandType.StoredProcedure;
+                                // Add Parameters to the SqlCommand Object.
+                                cmd.Parameters.AddWithValue("@cashBankData", cashBankData);
+                                cmd.Parameters.AddWithValue("@createuser", Session["userid"].ToString());
+                                cmd.Parameters.AddWithValue("@finyear", Session["LastFinYear"].ToString());
+                                cmd.Parameters.AddWithValue("@compID", HttpContext.Current.Session["LastCompany"].ToString().Trim());
+                                cmd.Parameters.AddWithValue("@CashBankName", txtBank_hidden.Text.ToString());
+                                cmd.Parameters.AddWithValue("@TDate", CashBank_InstrumentDate != "" ? (object)Convert.ToDateTime(CashBank_InstrumentDate).ToString("yyyy-MM-dd") : DBNull.Value);
+                                cmd.Parameters.AddWithValue("@BRS", BRS);
+                                cmd.ExecuteNonQuery();
+                                con1.Close();
+                            }
                             Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Import Successfully!');</script>");
                         }
 
@@ -255,6 +266,12 @@ public class management_frmFundFilesFO : System.Web.UI.Page, System.Web.SessionS
 
                         BK02FileName = Path.GetFileName(BK02File.PostedFile.FileName);
                         string Temp_FilePath1 = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + BK02FileName);
+
+                        if (Path.GetExtension(BK02FileName).ToLower() != ".csv" && Path.GetExtension(BK02FileName).ToLower() != ".txt")
+                        {
+                            Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript6", "<script language='javascript'>alert('InValid File Selection!');</script>");
+                            return;
+                        }
 
                         BK02File.PostedFile.SaveAs(Temp_FilePath1);
                         path1 = System.IO.Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], BK02FileName);
@@ -309,20 +326,22 @@ public class management_frmFundFilesFO : System.Web.UI.Page, System.Web.SessionS
                             string CashBank_InstrumentDate = dtSel.Rows[0]["CashBank_InstrumentDate"].ToString();
                             string cashBankData = oconverter.ConvertDataTableToXML(dtSel);
                             string connectmsg = ConfigurationManager.AppSettings["DBConnectionDefault"];
-                            SqlConnection con1 = new SqlConnection(connectmsg);
-                            con1.Open();
-                            SqlCommand cmd = new SqlCommand("xmlCashBankInsert", con1);
-                            cmd.CommandType = CommandType.StoredProcedure;
-                            // Add Parameters to the SqlCommand Object.
-                            cmd.Parameters.AddWithValue("@cashBankData", cashBankData);
-                            cmd.Parameters.AddWithValue("@createuser", Session["userid"].ToString());
-                            cmd.Parameters.AddWithValue("@finyear", Session["LastFinYear"].ToString());
-                            cmd.Parameters.AddWithValue("@compID", HttpContext.Current.Session["LastCompany"].ToString().Trim());
-                            cmd.Parameters.AddWithValue("@CashBankName", txtBank_hidden.Text.ToString());
-                            cmd.Parameters.AddWithValue("@TDate", Convert.ToDateTime(CashBank_InstrumentDate).ToString("yyyy-MM-dd"));
-                            cmd.Parameters.AddWithValue("@BRS", BRS);
-                            cmd.ExecuteNonQuery();
-                            con1.Close();
+                            using (SqlConnection con1 = new SqlConnection(connectmsg))
+                            {
+                                con1.Open();
+                                SqlCommand cmd = new SqlCommand("xmlCashBankInsert", con1);
+                                cmd.CommandType = CommandType.StoredProcedure;
+                                // Add Parameters to the SqlCommand Object.
+                                cmd.Parameters.AddWithValue("@cashBankData", cashBankData);
+                                cmd.Parameters.AddWithValue("@createuser", Session["userid"].ToString());
+                                cmd.Parameters.AddWithValue("@finyear", Session["LastFinYear"].ToString());
+                                cmd.Parameters.AddWithValue("@compID", HttpContext.Current.Session["LastCompany"].ToString().Trim());
+                                cmd.Parameters.AddWithValue("@CashBankName", txtBank_hidden.Text.ToString());
+                                cmd.Parameters.AddWithValue("@TDate", CashBank_InstrumentDate != "" ? (object)Convert.ToDateTime(CashBank_InstrumentDate).ToString("yyyy-MM-dd") : DBNull.Value);
+                                cmd.Parameters.AddWithValue("@BRS", BRS);
+                                cmd.ExecuteNonQuery();
+                                con1.Close();
+                            }
                             Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Import Successfully!');</script>");
                         }
 
@@ -337,6 +356,11 @@ public class management_frmFundFilesFO : System.Web.UI.Page, System.Web.SessionS
                         }
                     }
                     #endregion
+
+                    if (BK01File.FileContent.Length == 0 && BK02File.FileContent.Length == 0)
+                    {
+                        Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript3", "<script language='javascript'>alert('Selected File Cannot Be Blank!');</script>");
+                    }
                 }
                 else
                 {
@@ -366,6 +390,7 @@ public class management_frmFundFilesFO : System.Web.UI.Page, System.Web.SessionS
         }
         catch (Exception ex)
         {
+            Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript7", "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "');</script>");
         }
     }
     public void ClearArray()
@@ -425,56 +450,58 @@ public class management_frmFundFilesFO : System.Web.UI.Page, System.Web.SessionS
             {
                 StreamReader sr = null;
                 int lineCounter = 0;
-                sr = File.OpenText(Filename);
-                while (!sr.EndOfStream)
+                using (sr = File.OpenText(Filename))
                 {
-                    lineCounter++;
-                    string line = "";
-                    line = sr.ReadLine().ToString();
-                    if (line != "")
+                    while (!sr.EndOfStream)
                     {
-                        if (lineCounter <= 1)
+                        lineCounter++;
+                        string line = "";
+                        line = sr.ReadLine().ToString();
+                        if (line != "")
                         {
-                            line = "";
-                        }
-
-                        else
-                        {
-                            strLine = line.ToString().Trim();
-
-                            string DateString = "";
-                            string month = "";
-                            string date = "";
-                            string year = "";
-                            string CapTransAmt = "";
-
-                            if (strLine.Contains("1437"))
+                            if (lineCounter <= 1)
                             {
-                                string strArrlst = strLine;
-                                string[] Splitarray;
-                                Splitarray = strArrlst.Split(',');
+                                line = "";
+                            }
+
+                            else
+                            {
+                                strLine = line.ToString().Trim();
+
+                                string DateString = "";
+                                string month = "";
+                                string date = "";
+                                string year = "";
+                                string CapTransAmt = "";
+
+                                if (strLine.Contains("1437"))
+                                {
+                                    string strArrlst = strLine;
+                                    string[] Splitarray;
+                                    Splitarray = strArrlst.Split(',');
 
 
-                                DateString = Splitarray[0].Substring(0, 8).ToString();
-                                month = DateString.Substring(0, 2);
-                                date = DateString.Substring(2, 2);
-                                year = DateString.Substring(4, 4);
-                                DateTime dtinRightFormat = Convert.ToDateTime(year + '-' + date + '-' + month);
-                                CapTransAmt = dtinRightFormat.ToString("dd-MMM-yyyy");
+                                    DateString = Splitarray[0].Substring(0, 8).ToString();
+                                    month = DateString.Substring(0, 2);
+                                    date = DateString.Substring(2, 2);
+                                    year = DateString.Substring(4, 4);
+                                    DateTime dtinRightFormat = Convert.ToDateTime(year + '-' + date + '-' + month);
+                                    CapTransAmt = dtinRightFormat.ToString("dd-MMM-yyyy");
 
-                                strLine = CapTransAmt + ",,"
-                                        + Splitarray[0].Substring(8, 6).ToString() + ","
-                                        + Splitarray[1].ToString() + ","
-                                        + Splitarray[6].ToString() + ",0.00";
+                                    strLine = CapTransAmt + ",,"
+                                            + Splitarray[0].Substring(8, 6).ToString() + ","
+                                            + Splitarray[1].ToString() + ","
+                                            + Splitarray[6].ToString() + ",0.00";
+                                }
+
                             }
 
                         }
 
+
                     }
-
-
+                    sr.Close();
                 }
-                sr.Close();
             }
             catch (IOException e)
             {

@@ -58,6 +58,10 @@ public partial class management_frmupdateissuecapitaliframe : System.Web.UI.Page
                 aa = arrobj.Length - 1;
                 ddmm1 = arrobj[aa].ToString().Substring(2, 6);
                 string path = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + strFilename);
+                if (!IsValidFile(new FileInfo(path)))
+                {
+                    return;
+                }
                 IXUpload.PostedFile.SaveAs(path);
                 fileInfo1 = new FileInfo(path);
             }
@@ -70,6 +74,10 @@ public partial class management_frmupdateissuecapitaliframe : System.Web.UI.Page
                 bb = arrobj.Length - 1;
                 ddmm2 = arrobj[bb].ToString().Substring(4,6);
                 string path = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + strFilename);
+                if (!IsValidFile(new FileInfo(path)))
+                {
+                    return;
+                }
                 ffIXUpload.PostedFile.SaveAs(path);
                 fileInfo2 = new FileInfo(path);
             }
@@ -98,9 +106,10 @@ public partial class management_frmupdateissuecapitaliframe : System.Web.UI.Page
                 {
                     while (!sr1.EndOfStream)
                     {
-                        if (!sr1.ReadLine().StartsWith(",") && !sr1.ReadLine().StartsWith(" "))
+                        string line = sr1.ReadLine();
+                        if (!line.StartsWith(",") && !line.StartsWith(" "))
                         {
-                            sb2.Append(sr1.ReadToEnd());
+                            sb2.AppendLine(line);
                         }
                     }
                 }
@@ -134,9 +143,10 @@ public partial class management_frmupdateissuecapitaliframe : System.Web.UI.Page
                     {
                         while (!sr1.EndOfStream)
                         {
-                            if (!sr1.ReadLine().StartsWith(",") && !sr1.ReadLine().StartsWith(" "))
+                            string line = sr1.ReadLine();
+                            if (!line.StartsWith(",") && !line.StartsWith(" "))
                             {
-                                sb2.Append(sr1.ReadToEnd());
+                                sb2.AppendLine(line);
                             }
                         }
                     }
@@ -153,7 +163,7 @@ public partial class management_frmupdateissuecapitaliframe : System.Web.UI.Page
             }
 
             sb2 = sb2.Replace(" , , , , , , , ", "");
-            string newPath = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + "tempIssuedCapital.csv");
+            string newPath = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + "tempIssuedCapital" + Session.SessionID + ".csv");
             IXUpload.PostedFile.SaveAs(newPath);
             ffIXUpload.PostedFile.SaveAs(newPath);
             String filepathFromSPROC = SaveFile(newPath, sb2);
@@ -168,8 +178,9 @@ public partial class management_frmupdateissuecapitaliframe : System.Web.UI.Page
             }
             lblMsgError.Text = "Save all data successfully.";
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            lblMsgError.Text = HttpUtility.HtmlEncode(ex.Message);
         }
     }
 
@@ -205,7 +216,7 @@ public partial class management_frmupdateissuecapitaliframe : System.Web.UI.Page
         writeText.Close();
 
         string appPath = ConfigurationManager.AppSettings["SaveCSVsql"];
-        string newPath = Path.Combine(appPath, "tempIssuedCapital.csv");
+        string newPath = Path.Combine(appPath, Path.GetFileName(filePath));
         System.IO.File.Copy(filePath, newPath, true);
         return newPath;
     }

@@ -18,7 +18,7 @@
             <table>
                 <tr><td>File:</td><td><asp:FileUpload ID="MarketStatsSelectFile" runat="server" /></td></tr>
                 <tr><td></td><td><asp:Button ID="BtnSave" runat="server" Text="Import STT" OnClick="BtnSave_Click" />
-                    <asp:Button ID="btnYes" runat="server" Text="Import Closing Rates" OnClientClick="SetFileName()" OnClick="btnYes_Click" /></td></tr>
+                    <asp:Button ID="btnYes" runat="server" Text="Re-import STT" OnClientClick="SetFileName()" OnClick="btnYes_Click" /></td></tr>
                 <tr id="trYesNo" runat="server"><td><asp:Label ID="lblMessage" runat="server" /></td>
                     <td><asp:Button ID="btnNo" runat="server" Text="No" OnClick="btnNo_Click" /></td></tr>
             </table>

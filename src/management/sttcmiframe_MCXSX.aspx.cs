@@ -77,24 +77,24 @@ public class management_sttcmiframe_MCXSX : System.Web.UI.Page, System.Web.Sessi
 
 
     #region Global Declaration for import File
-    static string path;
-    static string path1;
+    string path;
+    string path1;
     string[] lineSplit;
-    static string FileName;
-    static string s;
+    string FileName;
+    string s;
     string BenAccountNumber;
     string dpId;
     string date;
     string isin;
     string settlementId;
-    static string time;
-    static string cannotParse;
+    string time;
+    string cannotParse;
     FileInfo FIICXCSV;
     string TableName;
     string t1;
     FileInfo securitytxt;
-    static string pathHolding;
-    static string pathRemat;
+    string pathHolding;
+    string pathRemat;
     #endregion
     protected void BtnSave_Click(object sender, EventArgs e)
     {
@@ -116,6 +116,11 @@ public class management_sttcmiframe_MCXSX : System.Web.UI.Page, System.Web.Sessi
                 FileName = Path.GetFileName(FilePath);
 
                 hdfname.Value = FileName;
+                if (Path.GetExtension(FileName).ToLower() != ".csv" && Path.GetExtension(FileName).ToLower() != ".txt")
+                {
+                    Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('InValid File Selection!');</script>");
+                    return;
+                }
 
                 string Temp_FilePath = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
                 MarketStatsSelectFile.PostedFile.SaveAs(Temp_FilePath);
@@ -173,7 +178,15 @@ public class management_sttcmiframe_MCXSX : System.Web.UI.Page, System.Web.Sessi
         }
         catch (Exception ex)
         {
-
+            if (File.Exists(Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName)))
+            {
+                File.Delete(Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName));
+            }
+            if (File.Exists(path))
+            {
+                File.Delete(path);
+            }
+            Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "');</script>");
         }
 
     }
@@ -203,6 +216,11 @@ public class management_sttcmiframe_MCXSX : System.Web.UI.Page, System.Web.Sessi
 
             //Place the file into the folder and get the file path
             FileName = Path.GetFileName(hdfname.Value);
+            if (Path.GetExtension(FileName).ToLower() != ".csv" && Path.GetExtension(FileName).ToLower() != ".txt")
+            {
+                Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('InValid File Selection!');</script>");
+                return;
+            }
 
             string Temp_FilePath = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
             MarketStatsSelectFile.PostedFile.SaveAs(Temp_FilePath);
@@ -219,16 +237,31 @@ public class management_sttcmiframe_MCXSX : System.Web.UI.Page, System.Web.Sessi
             InputName[0] = "Module";
             InputName[2] = "ModifyUser";
             InputName[1] = "FilePath";
+            InputName[3] = "ExcSegmt";
+            InputName[4] = "ExchangeTrades_CompanyID";
 
             InputType[0] = "V";
             InputType[2] = "I";
             InputType[1] = "V";
+            InputType[3] = "I";
+            InputType[4] = "V";
 
-            InputValue[0] = "InsertMarketStats";
+            InputValue[0] = "InsertSTT";
             InputValue[2] = Session["userid"].ToString();
             InputValue[1] = path.ToString().Trim();
+            InputValue[3] = HttpContext.Current.Session["usersegid"].ToString().Trim();
+            InputValue[4] = HttpContext.Current.Session["LastCompany"].ToString().Trim();
 
-            SQLProcedures.SelectProcedureArr("Import_MCXSXFOClosingRates", InputName, InputType, InputValue);
+            SQLProcedures.SelectProcedureArr("[Import_STT_MCXCM]", InputName, InputType, InputValue);
+
+            if (File.Exists(Temp_FilePath))
+            {
+                File.Delete(Temp_FilePath);
+            }
+            if (File.Exists(path))
+            {
+                File.Delete(path);
+            }
 
             trYesNo.Visible = false;
 
