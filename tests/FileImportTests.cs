@@ -56,6 +56,7 @@ public class FileImportTests
             + "insert into Master_MainAccount (MainAccount_AccountCode, MainAccount_Name, MainAccount_BankAcNumber, MainAccount_BankCashType, MainAccount_BankAccountType, MainAccount_BankCompany, MainAccount_ExchangeSegment) values ('ZZFB1', 'Zz Clearing', '999', 'Bank', 'Clearing', 'COR0000001', 1)");
         string page = "/management/frmFundFilesFO.aspx";
         Site site = Site.Start();
+        Assert.Contains("SignOff();", new System.Net.Http.HttpClient().GetStringAsync(new Uri(site.Response.RequestMessage.RequestUri, page)).Result);
         site.Get(page);
         Assert.Contains("ZZFB1 - Zz Clearing [999]", site.Html);
         site.PostFiles(page, new Dictionary<string, string> { { "BtnSave", "Import" }, { "ddlBank", "ZZFB1" }, { "txtBank_hidden", "Zz Bank" } },
