@@ -390,6 +390,13 @@ public class management_frmFundFilesFO : System.Web.UI.Page, System.Web.SessionS
         }
         catch (Exception ex)
         {
+            foreach (string TempFile in new string[] { Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + BK01FileName), Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + BK02FileName), path, path1 })
+            {
+                if (File.Exists(TempFile))
+                {
+                    File.Delete(TempFile);
+                }
+            }
             Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript7", "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "');</script>");
         }
     }

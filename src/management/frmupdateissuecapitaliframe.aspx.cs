@@ -191,7 +191,7 @@ public partial class management_frmupdateissuecapitaliframe : System.Web.UI.Page
             lblMsgError.Text = "No File Selected!";
             return false;
         }
-        else if (FICSV.Name.Substring(FICSV.Name.Length - 3, 3) != "csv" && FICSV.Name.Substring(FICSV.Name.Length - 3, 3) != "txt")
+        else if (FICSV.Name.Substring(FICSV.Name.Length - 3, 3).ToLower() != "csv" && FICSV.Name.Substring(FICSV.Name.Length - 3, 3).ToLower() != "txt")
         {
             lblMsgError.Text = "InValid File Selection!";
             return false;
