@@ -55,4 +55,18 @@ public class TradeChangeTests
         Assert.Contains("norecord();", site.Html);
         Assert.DoesNotContain("alertshow();", site.Html);
     }
+
+    [Fact]
+    public void TwoPeopleGeneratingAtOnceEachDownloadTheirOwnTrades()
+    {
+        Site.Sql("delete from Trans_ExchangeTrades where ExchangeTrades_TradeNumber in ('CLD4', 'CLD5');"
+            + "insert into Trans_ExchangeTrades (ExchangeTrades_CompanyID, ExchangeTrades_Segment, ExchangeTrades_TradeNumber, ExchangeTrades_TradeDate, ExchangeTrades_CustomerID,"
+            + " ExchangeTrades_OldCustomerID, ExchangeTrades_ProductSeriesID, ExchangeTrades_BuySell, ExchangeTrades_Quantity, ExchangeTrades_Price, ExchangeTrades_SettlementNumber, ExchangeTrades_SettlementType) values"
+            + " ('COR0000001', 1, 'CLD4', '2026-11-25', 'CLD9052', 'CLD9051', 905021, 'B', 1, 1, '2026001', 'N'), ('COR0000001', 1, 'CLD5', '2026-11-26', 'CLD9051', 'CLD9052', 905021, 'S', 1, 1, '2026001', 'N')");
+        Site a = Generate("25-11-2026"), b = Generate("26-11-2026");
+        a.Post(Url, new Dictionary<string, string> { { "btnDownload", "Download" } });
+        Assert.Contains("\nCLD4,25-11-2026,", a.Html.Replace("\r", ""));
+        b.Post(Url, new Dictionary<string, string> { { "btnDownload", "Download" } });
+        Assert.Contains("\nCLD5,26-11-2026,", b.Html.Replace("\r", ""));
+    }
 }

@@ -48,6 +48,12 @@ public class UccUploadTests
         return site.Post(Page, fields);
     }
 
+    static void Pick(Site site, string clients)
+    {
+        site.Post(Page, new Dictionary<string, string> { { "__CALLBACKID", "__Page" }, { "__CALLBACKPARAM", "Client~" + clients } });
+        site.Get(Page);
+    }
+
     const string Line = "N|1010|Y|N||N|N|U1001|CL|I|Asha K Rao|Rao|Asha|K|Line 1 Line 2 Fort|Mumbai|Maharashtra|India|400001|22|22001100|c1@example.com|9800000001|ABCDE1234F"
         + "||||" + "|||" + "|||" + "|||" + "|||" + "|State Bank|State Bank Fort 400002000|Saving|1234567891" + "|NSDL|IN300126|10000001|" + "||" + "|06/05/1980|10/04/2026" + "|1|Y||||||N";
 
@@ -77,5 +83,36 @@ public class UccUploadTests
         Assert.Contains("Ravi S Kumar[U1002]", Save(site, new Dictionary<string, string> { { "txtAgreDate", "10-04-2026" }, { "txtBatch", "1011" } }));
         site.Post(Page, new Dictionary<string, string> { { "btnDownload", "Download" } });
         Assert.Contains(Line.Replace("N|1010|", "N|1011|"), Encoding.UTF8.GetString(site.Body));
+    }
+
+    [Fact]
+    public void EachPersonSavesTheirOwnPickAndTheAlertKeepsAnApostrophe()
+    {
+        Site a = Clients(), b = SignIn();
+        Site.Sql("update tbl_master_contact set cnt_lastName = 'D''Souza' where cnt_internalId = 'U10CL00002'");
+        b.Get(Page);
+        Pick(a, "U10CL00002;Ravi");
+        Pick(b, "U10CL00001;Asha");
+        Assert.Contains("alert('Could not generate Ravi S D\\u0027Souza[U1002] UCC", Save(a, new Dictionary<string, string> { { "grpClient", "rdInstrumentSelected" }, { "txtBatch", "1012" } }));
+    }
+
+    [Fact]
+    public void StalePickBlankCmCodeClientOffTheSegmentAndIndividualWithoutLastName()
+    {
+        Site site = Clients();
+        Dictionary<string, string> picked = new Dictionary<string, string> { { "grpClient", "rdInstrumentSelected" }, { "txtBatch", "1013" } };
+        Pick(site, "U10CL00001;Asha");
+        Assert.Contains("alert('Client not found!..Please Try again')", Save(site, new Dictionary<string, string> { { "txtAgreDate", "11-04-2026" }, { "txtBatch", "1013" } }));
+        Site.Sql("update tbl_master_companyExchange set exch_cmcode = null where exch_internalId = 1010; update tbl_master_contactexchange set crg_ParticipantSchemeCode = 'PSC' where crg_cntID = 'U10CL00001'");
+        Pick(site, "U10CL00001;Asha");
+        Save(site, picked);
+        site.Post(Page, new Dictionary<string, string> { { "btnDownload", "Download" } });
+        Assert.EndsWith("|1|Y|PSC|||||N", Encoding.UTF8.GetString(site.Body).TrimEnd());
+        Site.Sql("update tbl_master_contactexchange set crg_exchange = 'BSE - FO' where crg_cntID = 'U10CL00001'");
+        Pick(site, "U10CL00001;Asha");
+        Assert.Contains("value=\"UCI_20260514_N1013.txt\"", Save(site, picked));
+        Site.Sql("update tbl_master_contact set cnt_lastName = '', cnt_dOB = null where cnt_internalId = 'U10CL00001'");
+        Pick(site, "U10CL00001;Asha");
+        Assert.Contains("\\nLast Name\\nDate Of Birth\\n')", Save(site, picked));
     }
 }

@@ -14,13 +14,33 @@ using System.IO;
 
 public partial class management_TradechangeCLD : System.Web.UI.Page
 {
-    static DataSet dsexport = new DataSet();
-    static string idfilename = string.Empty;
-    static string idfilepath = string.Empty;
-    static string filename;
-    static string path;
-    static string[] rowString1;
-    static string savefilepath;
+    DataSet dsexport
+    {
+        get
+        {
+            if (Session["TradechangeCLD_dsexport"] == null)
+                Session["TradechangeCLD_dsexport"] = new DataSet();
+            return (DataSet)Session["TradechangeCLD_dsexport"];
+        }
+    }
+    string idfilename = string.Empty;
+    string idfilepath = string.Empty;
+    string filename
+    {
+        get { return (string)Session["TradechangeCLD_filename"]; }
+        set { Session["TradechangeCLD_filename"] = value; }
+    }
+    string path
+    {
+        get { return (string)Session["TradechangeCLD_path"]; }
+        set { Session["TradechangeCLD_path"] = value; }
+    }
+    string[] rowString1;
+    string savefilepath
+    {
+        get { return (string)Session["TradechangeCLD_savefilepath"]; }
+        set { Session["TradechangeCLD_savefilepath"] = value; }
+    }
     string id;
     DBEngine oDBEngine = new DBEngine(System.Configuration.ConfigurationManager.AppSettings["DBConnectionDefault"]);
     Converter oconverter = new Converter();

@@ -12,15 +12,23 @@ using System.Web.Profile;
 
 public partial class management_BSE_UCCUpload : System.Web.UI.Page, System.Web.UI.ICallbackEventHandler
 {
-    private static string data;
-    private static string savefilepath;
-    private static string path;
+    private string data
+    {
+        get { return (string)Session["UCCUpload_data"]; }
+        set { Session["UCCUpload_data"] = value; }
+    }
+    private string savefilepath
+    {
+        get { return (string)ViewState["savefilepath"]; }
+        set { ViewState["savefilepath"] = value; }
+    }
+    private string path;
     private string id;
-    private static string Instruments;
-    private static string Segment;
-    private static string SegmentID;
-    private static string idfilename = string.Empty;
-    private static string idfilepath = string.Empty;
+    private string Instruments;
+    private string Segment;
+    private string SegmentID;
+    private string idfilename = string.Empty;
+    private string idfilepath = string.Empty;
 
     private DBEngine oDBEngine = new DBEngine(ConfigurationManager.AppSettings["DBConnectionDefault"]);
     private string filename = "";
@@ -150,6 +158,7 @@ public partial class management_BSE_UCCUpload : System.Web.UI.Page, System.Web.U
                     + "' and exh_cntId=exch_exchId)  and (CAST(crg_regisDate AS datetime) >= CONVERT(varchar,'"
                     + agreementDate + "', 101))");
             }
+            data = null;
             if (dtClients.Rows.Count != 0)
             {
                 string clientIds = "";
@@ -238,7 +247,7 @@ public partial class management_BSE_UCCUpload : System.Web.UI.Page, System.Web.U
                     facility = "4";
                 }
 
-                string participantSchemeCode = dtScheme.Rows[0]["crg_ParticipantSchemeCode"].ToString().Trim();
+                string participantSchemeCode = dtScheme.Rows.Count > 0 ? dtScheme.Rows[0]["crg_ParticipantSchemeCode"].ToString().Trim() : "";
                 if (participantSchemeCode.Length > 0)
                     schemeCode = "|" + participantSchemeCode;
                 else
@@ -248,6 +257,8 @@ public partial class management_BSE_UCCUpload : System.Web.UI.Page, System.Web.U
                 {
                     if (dtCmCode.Rows[0]["exch_cmcode"].ToString().Trim().Length > 0)
                         cmCode = "|" + dtCmCode.Rows[0]["exch_cmcode"].ToString().Trim();
+                    else
+                        cmCode = "|";
                 }
                 else
                 {
@@ -258,6 +269,8 @@ public partial class management_BSE_UCCUpload : System.Web.UI.Page, System.Web.U
                 {
                     if (dtCin.Rows[0]["crg_Number"].ToString().Trim().Length > 0)
                         cinNumber = "|" + dtCin.Rows[0]["crg_Number"].ToString().Trim();
+                    else
+                        cinNumber = "|";
                 }
                 else
                 {
@@ -351,10 +364,10 @@ public partial class management_BSE_UCCUpload : System.Web.UI.Page, System.Web.U
                 {
                     DataRow contact = dtContact.Rows[0];
                     string category = contact["Category"].ToString().Trim();
-                    bool isIndividual = category == "IND" || category == "SP" || category == "NRI";
+                    bool isIndividual = category == "I" || category == "SP" || category == "NRI";
 
                     if (Convert.ToString(contact["PanNo"]).Length == 0 || contact["PanNo"].ToString().Trim().Length > 10)
-                        missingInfo = "\\n Pan No";
+                        missingInfo += "\\n Pan No";
                     if (Convert.ToString(contact["ClientCode"]).Length == 0 || contact["ClientCode"].ToString().Trim().Length > 11)
                         missingInfo += "\\nClient Code";
                     if (category != "IND" || category != "SP" || category != "NRI")
@@ -378,7 +391,7 @@ public partial class management_BSE_UCCUpload : System.Web.UI.Page, System.Web.U
                         missingInfo += "\\nCountry ";
                     if (Convert.ToString(contact["Pin"]).Length == 0)
                         missingInfo += "\\nPin Code";
-                    if (isIndividual && Convert.ToString(contact["DateOfBirth"]).Length == 0)
+                    if (isIndividual && Convert.ToString(contact["DateOfBirth"]).Trim().Length == 0)
                         missingInfo += "\\nDate Of Birth";
 
                     if (dtMpCode.Rows.Count > 0)
@@ -436,8 +449,8 @@ public partial class management_BSE_UCCUpload : System.Web.UI.Page, System.Web.U
                     }
                     else
                     {
-                        errors = errors + "Could not generate " + contact["ClientName"].ToString().Trim()
-                            + "[" + contact["ClientCode"].ToString().Trim()
+                        errors = errors + "Could not generate " + HttpUtility.JavaScriptStringEncode(contact["ClientName"].ToString().Trim())
+                            + "[" + HttpUtility.JavaScriptStringEncode(contact["ClientCode"].ToString().Trim())
                             + "] UCCFollowing information is required." + missingInfo.ToString() + "\\n";
                         missingInfo = "";
                     }
