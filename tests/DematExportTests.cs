@@ -127,4 +127,30 @@ public class DematExportTests
         Assert.Contains("Slip No Required!!!", site.Post("/management/frm_ExportNsdlDematTransaction.aspx",
             new Dictionary<string, string> { { "ddlTrans", "3" }, { "txtEDIS", "" }, { "btnExport", "Export" } }));
     }
+
+    [Fact]
+    public void PoaFileNameStaysInBatchFolder()
+    {
+        Site.Sql("delete from tbl_master_companyExchange where exch_internalId = 9106; insert into tbl_master_companyExchange (exch_internalId, exch_compId, exch_membershipType, exch_TMCode) values (9106, 'COR0000001', 'NSDL', 'IN300999')");
+        Site site = Show(9106, "IN300131", "10000006", "POA", "2");
+        try
+        {
+            Export(site, 9106, "NSDL", "2", new Dictionary<string, string> { { "ddlselectfile", "NSDL" }, { "hidTransactionBatch", "../Intra-Depository-NSDL" } });
+        }
+        finally
+        {
+            Site.Sql("delete from tbl_master_companyExchange where exch_internalId = 9106");
+        }
+        Assert.StartsWith("Intra-Depository_9106_1_", Recorded(9106).Rows[0][0].ToString());
+    }
+
+    [Fact]
+    public void SelectedInterSettlementRowGoesAsInterSettlement()
+    {
+        Site site = Show(9107, "IN300132", "10000007", "TR", "1");
+        Site.Sql("update Trans_DematTransactions set DematTransactions_BatchNumber = '9107', DematTransactions_TransactionType = 'InterSettlement' where DematTransactions_ID = 91072");
+        site.Post("/management/frm_ExportNsdlDematTransaction.aspx", new Dictionary<string, string> { { "Button1", "Show" } });
+        site.Post("/management/frm_ExportNsdlDematTransaction.aspx", new Dictionary<string, string> { { "__EVENTTARGET", "gridSummary" }, { "__EVENTARGUMENT", "Select$1" } });
+        Assert.Contains("&t=InterSettlement-NSDL&", site.Response.RequestMessage.RequestUri.ToString());
+    }
 }

@@ -64,6 +64,31 @@ public class DematTests
     }
 
     [Fact]
+    public void EditTypeCKeepsSettlementType()
+    {
+        string add = "/management/frmDematAddNew.aspx?id=ADD&type=C&ac=10104";
+        Site site = Open(add, 10104);
+        Site.Sql("delete from Master_Settlements where Settlements_ID = 1011; insert into Master_Settlements (Settlements_ID, Settlements_Number, Settlements_TypeSuffix, Settlements_ExchangeSegmentID, Settlements_FinYear) values (1011, '2026101', 'W', 1, '2026-2027')");
+        Save(site, add, new Dictionary<string, string> { { "txtClient_hidden", "U10CL00003" }, { "txtScrip_hidden", "1010" }, { "txtISIN", "INE010A01010" }, { "txtSettlementNo_hidden", "1011" }, { "txtQuantity", "10" }, { "TxtRemarks", "t2t" } });
+        string edit = "/management/frmDematAddNew.aspx?id=" + Row(10104)["id"] + "&type=C";
+        site.Get(edit);
+        Save(site, edit, new Dictionary<string, string> { { "txtQuantity", "12" } });
+        Assert.Equal("2026-2027/2026-04-01/COR0000001/1010/U10CL00003/7/1010/INE010A01010/OP/2026101/W/12/t2t/MX", Row(10104)["r"]);
+    }
+
+    [Fact]
+    public void EditTypeAKeepsMargin()
+    {
+        string add = "/management/frmDematAddNew.aspx?id=ADD&type=A&ac=10103";
+        Site site = Open(add, 10103);
+        Save(site, add, new Dictionary<string, string> { { "txtClient_hidden", "U10CL00003" }, { "txtScrip_hidden", "1010" }, { "txtISIN", "INE010A01010" }, { "txtQuantity", "30" }, { "TxtRemarks", "margin" } });
+        string edit = "/management/frmDematAddNew.aspx?id=" + Row(10103)["id"] + "&type=A";
+        site.Get(edit);
+        Save(site, edit, new Dictionary<string, string> { { "txtQuantity", "35" } });
+        Assert.Equal("2026-2027/2026-04-01/COR0000001/1010/U10CL00003/7/1010/INE010A01010/OP/Margin/M/35/margin/MX", Row(10103)["r"]);
+    }
+
+    [Fact]
     public void JointHoldersShowsSecondAndThirdHolder()
     {
         Site.Sql("delete from Master_NsdlClients where NsdlClients_BenAccountID = 'IN30101010101010';"

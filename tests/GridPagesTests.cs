@@ -60,4 +60,18 @@ public class GridPagesTests
         Assert.Contains("'cpSameSettlement':'You Can Not Delete The Active Settlement!!!'", site.Html);
         Assert.Equal("1", Scalar("select count(*) from Master_Settlements where Settlements_ID = 96103"));
     }
+
+    [Fact]
+    public void SettlementDeleteInOtherSegmentKeepsTheSession()
+    {
+        Site.Sql("delete from Master_Settlements where Settlements_ID in (96104, 96105); insert into Master_Settlements (Settlements_ID, Settlements_Type, Settlements_Number, Settlements_TypeSuffix,"
+            + " Settlements_ExchangeSegmentID, Settlements_FinYear) values (96104, 'Zz', '9906664', 'N', 1, '2026-2027'), (96105, 'Zz', '9906665', 'N', 1, '2026-2027')");
+        string page = "/management/SettlementCalendar.aspx?requesttype=MCX";
+        Site site = Site.Start();
+        site.Get(page);
+        site.Post(page, Event("CalendarGrid", "C:Delete~96104"));
+        site.Post(page, Event("CalendarGrid", "C:All"));
+        Assert.Contains("DeleteSettlement('96105')", site.Html);
+        Assert.DoesNotContain("DeleteSettlement('96104')", site.Html);
+    }
 }

@@ -68,7 +68,8 @@ public partial class Management_DutyRatesMaster_Int : System.Web.UI.Page
    
     public void FillGridView()
     {
-       
+        if (HttpContext.Current.Session["userid"] == null)
+            return;
 
         dt = oDBEngine.GetDataTable(@"
         Select IntDutyRates_ID,

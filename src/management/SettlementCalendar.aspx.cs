@@ -101,7 +101,6 @@ public partial class management_SettlementCalendar : System.Web.UI.Page
                         oDBEngine.DeleteValue("Master_Settlements", "Settlements_ID=" + SettNo + "");
                     }
                 }
-                Session.Abandon();
             }
         }
         CalendarGrid.ClearSort();

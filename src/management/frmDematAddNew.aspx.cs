@@ -116,10 +116,15 @@ public partial class management_frmDematAddNew : System.Web.UI.Page, System.Web.
                 SetNo = ds.Rows[0]["Settlements_Number"].ToString();
                 SetType = ds.Rows[0]["Settlements_TypeSuffix"].ToString();
             }
-            else
+            else if (stocktype == "A")
             {
-                SetNo = "";
-                SetType = "";
+                SetNo = "Margin";
+                SetType = "M";
+            }
+            else if (stocktype == "B")
+            {
+                SetNo = "Own";
+                SetType = "O";
             }
             oDBEngine.SetFieldValue("Trans_DematTransactions", "DematTransactions_ProductSeriesID='"
                                        + SqlText(txtScrip_hidden.Value) + @"',DematTransactions_ISIN='"
@@ -160,7 +165,7 @@ public partial class management_frmDematAddNew : System.Web.UI.Page, System.Web.
         if (stocktype == "C")
         {
             string sett = ds.Rows[0]["DematTransactions_SettlementNumberS"].ToString();
-            DataTable dt_set = oDBEngine.GetDataTable(" master_settlements ", "Settlements_ID", " Settlements_Number='" + SqlText(sett) + "' ");
+            DataTable dt_set = oDBEngine.GetDataTable(" master_settlements ", "Settlements_ID", " Settlements_Number='" + SqlText(sett) + "' and Settlements_TypeSuffix='" + SqlText(ds.Rows[0]["DematTransactions_SettlementTypeS"].ToString()) + "' ");
             txtSettlementNo_hidden.Value = dt_set.Rows[0][0].ToString();
         }
         else

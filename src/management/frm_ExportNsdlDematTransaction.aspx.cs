@@ -1092,7 +1092,7 @@ public partial class management_frm_ExportNsdlDematTransaction : System.Web.UI.P
                                         {
                                             DateTime edd = oDBEngine.GetDate();
                                             string ed = edd.ToString("dd_MMM_yyyy_HH_mm_ss");
-                                            ExportedFileName = param_batchtrantype + "_" + accid + "_" + Session["userid"].ToString() + "_" + ed;
+                                            ExportedFileName = Path.GetFileName(param_batchtrantype.Replace('\\', '/')) + "_" + accid + "_" + Session["userid"].ToString() + "_" + ed;
                                             ExportedFilePath = Server.MapPath("../ExportFiles/DematBatch/") + ExportedFileName;
                                             if (ddlselectfile.SelectedItem.Text == "SPICE")
                                             {
@@ -1799,15 +1799,16 @@ public partial class management_frm_ExportNsdlDematTransaction : System.Web.UI.P
                 {
                     type = "EarlyPayIn";
                 }
-                else if (gridSummary.Rows[index].Cells[3].Text.Trim() == "InterSettlement")
+                else if (gridSummary.Rows[index].Cells[4].Text.Trim() == "InterSettlement")
                 {
                     type = "InterSettlement-NSDL";
                 }
             }
 
-            if (batch_print == "")
+            if (batch_print == "" || batch_print == "&nbsp;")
             {
-                Page.ClientScript.RegisterStartupScript(GetType(), "batch", "alert('There is no batch generated for these instructions.\nPlease generate batch, then print.');", true);
+                Page.ClientScript.RegisterStartupScript(GetType(), "batch", "alert('There is no batch generated for these instructions.\\nPlease generate batch, then print.');", true);
+                return;
             }
 
             // Jump to the new page and pass print value with query string.
@@ -1884,6 +1885,7 @@ public partial class management_frm_ExportNsdlDematTransaction : System.Web.UI.P
             aa = aa.Insert(Convert.ToInt32(m[i]), "\r\n");
         }
 
+        y = aa.Length;
         cut = 0;
         cal = 0;
         start = 0;
@@ -2005,17 +2007,17 @@ public partial class management_frm_ExportNsdlDematTransaction : System.Web.UI.P
         {
             exePath = "\"" + exePath + "\"";
         }
+        nFilePath = nFilePath + OnlyFileName;
         if (nFilePath.Contains(" "))
         {
             nFilePath = "\"" + nFilePath + "\"";
         }
-        nFilePath = nFilePath + OnlyFileName;
 
         Process EncryptFile = new Process();
         EncryptFile.StartInfo.FileName = exePath;
         EncryptFile.StartInfo.Arguments = nFilePath;
         EncryptFile.Start();
-        Thread.Sleep(2000);
+        EncryptFile.WaitForExit();
 
         String eFilepath = ConfigurationManager.AppSettings["Encryption_FilePath"].ToString().Trim();
         DirectoryInfo DIR = new DirectoryInfo(eFilepath);
