@@ -165,8 +165,14 @@ public partial class management_frmDematAddNew : System.Web.UI.Page, System.Web.
         if (stocktype == "C")
         {
             string sett = ds.Rows[0]["DematTransactions_SettlementNumberS"].ToString();
-            DataTable dt_set = oDBEngine.GetDataTable(" master_settlements ", "Settlements_ID", " Settlements_Number='" + SqlText(sett) + "' and Settlements_TypeSuffix='" + SqlText(ds.Rows[0]["DematTransactions_SettlementTypeS"].ToString()) + "' ");
-            txtSettlementNo_hidden.Value = dt_set.Rows[0][0].ToString();
+            DataTable dt_set = oDBEngine.GetDataTable(" master_settlements ", "Settlements_ID,Settlements_TypeSuffix", " Settlements_Number='" + SqlText(sett) + "' ");
+            foreach (DataRow set in dt_set.Rows)
+            {
+                if (set["Settlements_TypeSuffix"].ToString().Trim() == ds.Rows[0]["DematTransactions_SettlementTypeS"].ToString().Trim())
+                {
+                    txtSettlementNo_hidden.Value = set["Settlements_ID"].ToString();
+                }
+            }
         }
         else
         {
