@@ -22,6 +22,11 @@ public class FileImportTests
         return Site.Query(sql).Rows[0][0].ToString();
     }
 
+    static bool Uploaded(string name)
+    {
+        return System.IO.File.Exists(System.IO.Path.Combine(Site.Root, "src", "ExportFiles", "Upload", name));
+    }
+
     [Fact]
     public void IssuedCapitalFilesOfOneDayLandAndOfTwoDaysAreRefused()
     {
@@ -44,7 +49,7 @@ public class FileImportTests
         Assert.Equal("ZZIC4", Scalar("select string_agg(IssuedCapital_Symbol, ' ') from Trans_IssuedCapital where IssuedCapital_Symbol like 'ZZIC%' and IssuedCapital_Date = '2026-04-17'"));
         site.PostFiles(page, Click("BtnSave", "Import"), Files("IXUpload", "IX170426.aspx", ix, "ffIXUpload", "", ""));
         Assert.Contains("InValid File Selection!", site.Html);
-        Assert.False(System.IO.File.Exists(System.IO.Path.Combine(Site.Root, "src", "ExportFiles", "Upload", "IX170426.aspx")));
+        Assert.False(Uploaded("IX170426.aspx"));
         site.PostFiles(page, Click("BtnSave", "Import"), Files("IXUpload", "IX.csv", ix, "ffIXUpload", "", ""));
         Assert.Matches("id=\"lblMsgError\"[^>]*>[^<]+<", site.Html);
     }
@@ -89,12 +94,12 @@ public class FileImportTests
         site.PostFiles(page, new Dictionary<string, string> { { "btnYes", "Re-import STT" }, { "hdfname", "stt150426.csv" } }, Files("MarketStatsSelectFile", "stt150426.csv", "Trade Date,Client,Taxable Value,STT\r\n15-04-2026,ZZSU1,200000,50\r\n"));
         Assert.Contains("Import Successfully!", site.Html);
         Assert.Equal("1 50.0000", Scalar("select count(*) || ' ' || max(STT_Amount) from Trans_STTMCXSX where STT_ClientCode = 'ZZSU1' and STT_CompanyID = 'COR0000001'"));
-        Assert.False(System.IO.File.Exists(System.IO.Path.Combine(Site.Root, "src", "ExportFiles", "Upload", "stt150426.csv")));
+        Assert.False(Uploaded("stt150426.csv"));
 
         site.PostFiles(page, Click("BtnSave", "Import STT"), Files("MarketStatsSelectFile", "stt160426.aspx", "Trade Date\r\n"));
         Assert.Contains("alert('InValid File Selection!')", site.Html);
         site.PostFiles(page, Click("BtnSave", "Import STT"), Files("MarketStatsSelectFile", "stt160426.csv", "Trade Date\r\n16-04-2026,ZZSU1,abc,1\r\n"));
         Assert.Matches(@"alert\('(?!STT File Imported)[^']+'\)", site.Html);
-        Assert.False(System.IO.File.Exists(System.IO.Path.Combine(Site.Root, "src", "ExportFiles", "Upload", "stt160426.csv")));
+        Assert.False(Uploaded("stt160426.csv"));
     }
 }
