@@ -13,7 +13,6 @@ using System.IO;
 using BusinessLogicLayer;
 using System.Diagnostics;
 using System.Threading;
-using ASPxEditors = DevExpress.Web.ASPxEditors;
 
 public partial class management_frm_ExportNsdlDematTransaction : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
 {
@@ -192,11 +191,11 @@ public partial class management_frm_ExportNsdlDematTransaction : System.Web.UI.P
                                 adapter.SelectCommand.Parameters.AddWithValue("execdate", exec_date);
                                 adapter.SelectCommand.Parameters.AddWithValue("param_batch", param_batch);
                                 adapter.SelectCommand.Parameters.AddWithValue("batch_num", batch_num);
-                                adapter.SelectCommand.Parameters.AddWithValue("slip_MI", (txtMI.Text.Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboDISFrmtMI).Value.ToString().Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboIsLoosedMI).Value.ToString().Trim() + '~' + isBinary));
-                                adapter.SelectCommand.Parameters.AddWithValue("slip_Intra", (txtIntra.Text.Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboDISFrmtIntra).Value.ToString().Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboIsLoosedIntra).Value.ToString().Trim() + '~' + isBinary));
-                                adapter.SelectCommand.Parameters.AddWithValue("slip_IntraPP", (txtIntraPP.Text.Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboDISFrmtIntraPP).Value.ToString().Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboIsLoosedIntraPP).Value.ToString().Trim() + '~' + isBinary));
-                                adapter.SelectCommand.Parameters.AddWithValue("slip_Inter", (txtInter.Text.Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboDISFrmtInter).Value.ToString().Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboIsLoosedInter).Value.ToString().Trim() + '~' + isBinary));
-                                adapter.SelectCommand.Parameters.AddWithValue("slip_IS", (txtIS.Text.Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboDISFrmtIS).Value.ToString().Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboIsLoosedIS).Value.ToString().Trim() + '~' + isBinary));
+                                adapter.SelectCommand.Parameters.AddWithValue("slip_MI", (txtMI.Text.Trim() + '~' + ComboDISFrmtMI.Value.ToString().Trim() + '~' + ComboIsLoosedMI.Value.ToString().Trim() + '~' + isBinary));
+                                adapter.SelectCommand.Parameters.AddWithValue("slip_Intra", (txtIntra.Text.Trim() + '~' + ComboDISFrmtIntra.Value.ToString().Trim() + '~' + ComboIsLoosedIntra.Value.ToString().Trim() + '~' + isBinary));
+                                adapter.SelectCommand.Parameters.AddWithValue("slip_IntraPP", (txtIntraPP.Text.Trim() + '~' + ComboDISFrmtIntraPP.Value.ToString().Trim() + '~' + ComboIsLoosedIntraPP.Value.ToString().Trim() + '~' + isBinary));
+                                adapter.SelectCommand.Parameters.AddWithValue("slip_Inter", (txtInter.Text.Trim() + '~' + ComboDISFrmtInter.Value.ToString().Trim() + '~' + ComboIsLoosedInter.Value.ToString().Trim() + '~' + isBinary));
+                                adapter.SelectCommand.Parameters.AddWithValue("slip_IS", (txtIS.Text.Trim() + '~' + ComboDISFrmtIS.Value.ToString().Trim() + '~' + ComboIsLoosedIS.Value.ToString().Trim() + '~' + isBinary));
                                 adapter.SelectCommand.Parameters.AddWithValue("create_datetime", oDBEngine.GetDate().ToString());
                                 adapter.SelectCommand.Parameters.AddWithValue("version", ddlVersion.SelectedValue);
                                 adapter.SelectCommand.Parameters.AddWithValue("dpid", dpid);
@@ -398,7 +397,7 @@ public partial class management_frm_ExportNsdlDematTransaction : System.Web.UI.P
                                 adapter.SelectCommand.Parameters.AddWithValue("param_batch", param_batch);
                                 adapter.SelectCommand.Parameters.AddWithValue("batch_num", batch_num);
 
-                                adapter.SelectCommand.Parameters.AddWithValue("slip_num", (txtSlipCdsl.Text.Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboDISFrmtCDSL).Value.ToString().Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboIsLoosedCDSL).Value.ToString().Trim() + '~' + isBinary));
+                                adapter.SelectCommand.Parameters.AddWithValue("slip_num", (txtSlipCdsl.Text.Trim() + '~' + ComboDISFrmtCDSL.Value.ToString().Trim() + '~' + ComboIsLoosedCDSL.Value.ToString().Trim() + '~' + isBinary));
                                 adapter.SelectCommand.Parameters.AddWithValue("operatorid", txtOperatorId.Text.Trim());
                                 adapter.SelectCommand.Parameters.AddWithValue("create_datetime", oDBEngine.GetDate().ToString());
                                 adapter.SelectCommand.Parameters.AddWithValue("version", ddlVersion.SelectedValue);
@@ -750,11 +749,11 @@ public partial class management_frm_ExportNsdlDematTransaction : System.Web.UI.P
                                     adapter.SelectCommand.Parameters.AddWithValue("execdate", exec_date);
                                     adapter.SelectCommand.Parameters.AddWithValue("param_batch", param_batch);
                                     adapter.SelectCommand.Parameters.AddWithValue("batch_num", batch_num);
-                                    adapter.SelectCommand.Parameters.AddWithValue("slip_MI", (txtMI.Text.Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboDISFrmtMI).Value.ToString().Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboIsLoosedMI).Value.ToString().Trim() + '~' + isBinary));
-                                    adapter.SelectCommand.Parameters.AddWithValue("slip_Intra", (txtIntra.Text.Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboDISFrmtIntra).Value.ToString().Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboIsLoosedIntra).Value.ToString().Trim() + '~' + isBinary));
-                                    adapter.SelectCommand.Parameters.AddWithValue("slip_IntraPP", (txtIntraPP.Text.Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboDISFrmtIntraPP).Value.ToString().Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboIsLoosedIntraPP).Value.ToString().Trim() + '~' + isBinary));
-                                    adapter.SelectCommand.Parameters.AddWithValue("slip_Inter", (txtInter.Text.Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboDISFrmtInter).Value.ToString().Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboIsLoosedInter).Value.ToString().Trim() + '~' + isBinary));
-                                    adapter.SelectCommand.Parameters.AddWithValue("slip_IS", (txtIS.Text.Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboDISFrmtIS).Value.ToString().Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboIsLoosedIS).Value.ToString().Trim() + '~' + isBinary));
+                                    adapter.SelectCommand.Parameters.AddWithValue("slip_MI", (txtMI.Text.Trim() + '~' + ComboDISFrmtMI.Value.ToString().Trim() + '~' + ComboIsLoosedMI.Value.ToString().Trim() + '~' + isBinary));
+                                    adapter.SelectCommand.Parameters.AddWithValue("slip_Intra", (txtIntra.Text.Trim() + '~' + ComboDISFrmtIntra.Value.ToString().Trim() + '~' + ComboIsLoosedIntra.Value.ToString().Trim() + '~' + isBinary));
+                                    adapter.SelectCommand.Parameters.AddWithValue("slip_IntraPP", (txtIntraPP.Text.Trim() + '~' + ComboDISFrmtIntraPP.Value.ToString().Trim() + '~' + ComboIsLoosedIntraPP.Value.ToString().Trim() + '~' + isBinary));
+                                    adapter.SelectCommand.Parameters.AddWithValue("slip_Inter", (txtInter.Text.Trim() + '~' + ComboDISFrmtInter.Value.ToString().Trim() + '~' + ComboIsLoosedInter.Value.ToString().Trim() + '~' + isBinary));
+                                    adapter.SelectCommand.Parameters.AddWithValue("slip_IS", (txtIS.Text.Trim() + '~' + ComboDISFrmtIS.Value.ToString().Trim() + '~' + ComboIsLoosedIS.Value.ToString().Trim() + '~' + isBinary));
                                     adapter.SelectCommand.Parameters.AddWithValue("create_datetime", oDBEngine.GetDate().ToString());
                                     adapter.SelectCommand.Parameters.AddWithValue("version", ddlVersion.SelectedValue);
                                     adapter.SelectCommand.Parameters.AddWithValue("dpid", dpid);
@@ -979,7 +978,7 @@ public partial class management_frm_ExportNsdlDematTransaction : System.Web.UI.P
                                     adapter.SelectCommand.Parameters.AddWithValue("param_batch", param_batch);
                                     adapter.SelectCommand.Parameters.AddWithValue("batch_num", batch_num);
 
-                                    adapter.SelectCommand.Parameters.AddWithValue("slip_num", (txtSlipCdsl.Text.Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboDISFrmtCDSL).Value.ToString().Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboIsLoosedCDSL).Value.ToString().Trim() + '~' + isBinary));
+                                    adapter.SelectCommand.Parameters.AddWithValue("slip_num", (txtSlipCdsl.Text.Trim() + '~' + ComboDISFrmtCDSL.Value.ToString().Trim() + '~' + ComboIsLoosedCDSL.Value.ToString().Trim() + '~' + isBinary));
                                     adapter.SelectCommand.Parameters.AddWithValue("operatorid", txtOperatorId.Text.Trim());
                                     adapter.SelectCommand.Parameters.AddWithValue("create_datetime", oDBEngine.GetDate().ToString());
                                     adapter.SelectCommand.Parameters.AddWithValue("version", ddlVersion.SelectedValue);
@@ -991,7 +990,7 @@ public partial class management_frm_ExportNsdlDematTransaction : System.Web.UI.P
                                     lstparam[5] = "execdate|" + GenericStoreProcedure.ParamDBType.VarChar + "|30|" + exec_date + "|" + GenericStoreProcedure.ParamType.In;
                                     lstparam[6] = "param_batch|" + GenericStoreProcedure.ParamDBType.VarChar + "|8000|" + param_batch + "|" + GenericStoreProcedure.ParamType.In;
                                     lstparam[7] = "batch_num|" + GenericStoreProcedure.ParamDBType.VarChar + "|30|" + batch_num + "|" + GenericStoreProcedure.ParamType.In;
-                                    lstparam[8] = "slip_num|" + GenericStoreProcedure.ParamDBType.VarChar + "|30|" + txtSlipCdsl.Text.Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboDISFrmtCDSL).Value.ToString().Trim() + '~' + ((ASPxEditors.ASPxEditBase)ComboIsLoosedCDSL).Value.ToString().Trim() + '~' + isBinary + "|" + GenericStoreProcedure.ParamType.In;
+                                    lstparam[8] = "slip_num|" + GenericStoreProcedure.ParamDBType.VarChar + "|30|" + txtSlipCdsl.Text.Trim() + '~' + ComboDISFrmtCDSL.Value.ToString().Trim() + '~' + ComboIsLoosedCDSL.Value.ToString().Trim() + '~' + isBinary + "|" + GenericStoreProcedure.ParamType.In;
                                     lstparam[9] = "operatorid|" + GenericStoreProcedure.ParamDBType.VarChar + "|30|" + txtOperatorId.Text.Trim() + "|" + GenericStoreProcedure.ParamType.In;
                                     lstparam[10] = "create_datetime|" + GenericStoreProcedure.ParamDBType.VarChar + "|30|" + oDBEngine.GetDate().ToString() + "|" + GenericStoreProcedure.ParamType.In;
                                     lstparam[11] = "version|" + GenericStoreProcedure.ParamDBType.VarChar + "|10|" + ddlVersion.SelectedValue + "|" + GenericStoreProcedure.ParamType.In;
