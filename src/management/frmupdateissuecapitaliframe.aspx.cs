@@ -12,9 +12,9 @@ using System.IO;
 
 public partial class management_frmupdateissuecapitaliframe : System.Web.UI.Page
 {
-    string[] arrobj = new string[4];
-    int aa;
-    int bb;
+    string[] pathParts = new string[4];
+    int ixNameIndex;
+    int ffIxNameIndex;
     private DBEngine oDBEngine = new DBEngine(string.Empty);
     public string[] InputName = new string[5];
     public string[] InputType = new string[5];
@@ -54,9 +54,9 @@ public partial class management_frmupdateissuecapitaliframe : System.Web.UI.Page
             {
                 string strFile = Path.GetFullPath(IXUpload.PostedFile.FileName);
                 string strFilename = System.IO.Path.GetFileName(IXUpload.PostedFile.FileName);
-                arrobj = IXUpload.PostedFile.FileName.ToString().ToLower().Split(new[] { "\\" }, System.StringSplitOptions.None);
-                aa = arrobj.Length - 1;
-                ddmm1 = arrobj[aa].ToString().Substring(2, 6);
+                pathParts = IXUpload.PostedFile.FileName.ToString().ToLower().Split(new[] { "\\" }, System.StringSplitOptions.None);
+                ixNameIndex = pathParts.Length - 1;
+                ddmm1 = pathParts[ixNameIndex].ToString().Substring(2, 6);
                 string path = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + strFilename);
                 if (!IsValidFile(new FileInfo(path)))
                 {
@@ -70,9 +70,9 @@ public partial class management_frmupdateissuecapitaliframe : System.Web.UI.Page
             {
                 string strFile = Path.GetFullPath(ffIXUpload.PostedFile.FileName);
                 string strFilename = System.IO.Path.GetFileName(ffIXUpload.PostedFile.FileName);
-                arrobj = ffIXUpload.PostedFile.FileName.ToString().ToLower().Split(new[] { "\\" }, System.StringSplitOptions.None);
-                bb = arrobj.Length - 1;
-                ddmm2 = arrobj[bb].ToString().Substring(4,6);
+                pathParts = ffIXUpload.PostedFile.FileName.ToString().ToLower().Split(new[] { "\\" }, System.StringSplitOptions.None);
+                ffIxNameIndex = pathParts.Length - 1;
+                ddmm2 = pathParts[ffIxNameIndex].ToString().Substring(4,6);
                 string path = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + strFilename);
                 if (!IsValidFile(new FileInfo(path)))
                 {
@@ -224,26 +224,26 @@ public partial class management_frmupdateissuecapitaliframe : System.Web.UI.Page
     private void saveDataInTables(string serverpath, string localpath)
     {
         string Date;
-        string yy;
-        string mm;
         string dd;
+        string mm;
+        string yy;
         
         if (ffIXUpload.PostedFile.FileName.ToString() != "")
         {
-            string ddmmyy = arrobj[bb].ToString().Substring(4, 6);
-            yy = ddmmyy.Substring(0, ddmmyy.Length - 4);
+            string ddmmyy = pathParts[ffIxNameIndex].ToString().Substring(4, 6);
+            dd = ddmmyy.Substring(0, ddmmyy.Length - 4);
             mm = ddmmyy.Substring(2, ddmmyy.Length - 4);
-            dd = ddmmyy.Substring(4, ddmmyy.Length - 4);
-            Date = mm + "-" + yy + "-" + dd;
+            yy = ddmmyy.Substring(4, ddmmyy.Length - 4);
+            Date = mm + "-" + dd + "-" + yy;
 
         }
         else
         {
-            string ddmmyy = arrobj[aa].ToString().Substring(2, 6);
-            yy = ddmmyy.Substring(0, ddmmyy.Length - 4);
+            string ddmmyy = pathParts[ixNameIndex].ToString().Substring(2, 6);
+            dd = ddmmyy.Substring(0, ddmmyy.Length - 4);
             mm = ddmmyy.Substring(2, ddmmyy.Length - 4);
-            dd = ddmmyy.Substring(4, ddmmyy.Length - 4);
-            Date = mm + "-" + yy + "-" + dd;
+            yy = ddmmyy.Substring(4, ddmmyy.Length - 4);
+            Date = mm + "-" + dd + "-" + yy;
         }
 
         ClearArray();
