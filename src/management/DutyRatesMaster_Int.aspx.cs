@@ -122,13 +122,12 @@ public partial class Management_DutyRatesMaster_Int : System.Web.UI.Page
         if (e.RowType != GridViewRowType.Data)
             return;
 
-        int visibleIndex = e.VisibleIndex;
-        string WeekNo = e.GetValue("IntDutyRates_ID").ToString();
+        string DutyRateID = e.GetValue("IntDutyRates_ID").ToString();
 
 
         e.Row.Cells[6].Style.Add("cursor", "hand");
         e.Row.Cells[6].ToolTip = "Click here to Change !";
-        e.Row.Cells[6].Attributes.Add("onclick", "javascript:Changestatus('" + WeekNo + "');");
+        e.Row.Cells[6].Attributes.Add("onclick", "javascript:Changestatus('" + DutyRateID + "');");
         e.Row.Cells[6].Style.Add("color", "Blue");
         e.Row.Cells[6].Enabled = true;
         e.Row.Cells[6].Style.Add("color", "Blue");

@@ -124,10 +124,9 @@ namespace DevExpress.Web.ASPxGridView
     {
         DataRow data;
 
-        internal ASPxGridViewTableRowEventArgs(TableRow row, int visibleIndex, DataRow data)
+        internal ASPxGridViewTableRowEventArgs(TableRow row, DataRow data)
         {
             Row = row;
-            VisibleIndex = visibleIndex;
             this.data = data;
         }
 
@@ -135,8 +134,6 @@ namespace DevExpress.Web.ASPxGridView
         {
             get { return GridViewRowType.Data; }
         }
-
-        public int VisibleIndex { get; private set; }
 
         public TableRow Row { get; private set; }
 
@@ -420,7 +417,7 @@ namespace DevExpress.Web.ASPxGridView
                 grid.Rows.Add(row);
                 if (HtmlRowCreated != null)
                 {
-                    HtmlRowCreated(this, new ASPxGridViewTableRowEventArgs(row, i, rows[i]));
+                    HtmlRowCreated(this, new ASPxGridViewTableRowEventArgs(row, rows[i]));
                 }
             }
             if (rows.Count == 0)
