@@ -65,15 +65,15 @@ public partial class management_TradechangeCLD : System.Web.UI.Page
         }
     }
 
-    string[] idlist;
+    string[] dateFormats;
     private void date()
     {
         dtFor.EditFormatString = oconverter.GetDateFormat("Date");
-        idlist = oDBEngine.GetDate().GetDateTimeFormats();
-        dtFor.Value = Convert.ToDateTime(idlist[2]);
+        dateFormats = oDBEngine.GetDate().GetDateTimeFormats();
+        dtFor.Value = Convert.ToDateTime(dateFormats[2]);
     }
 
-    private void ExportTRDAECHANGE()
+    private void ExportTradeChange()
     {
         string connString = ConfigurationSettings.AppSettings["DBConnectionDefault"];
         using (SqlConnection con = new SqlConnection(connString))
@@ -144,7 +144,7 @@ public partial class management_TradechangeCLD : System.Web.UI.Page
     protected void Generate_Click(object sender, EventArgs e)
     {
 
-        ExportTRDAECHANGE();
+        ExportTradeChange();
     }
 
     protected void Download_Click(object sender, EventArgs e)
@@ -199,7 +199,7 @@ public partial class management_TradechangeCLD : System.Web.UI.Page
         {
             oDBEngine.SetFieldValue("trans_exchangetrades", "exchangetrades_tradechangeacceptedbyexchange='"+txtname.Text.Substring(txtname.Text.Length - 2, 2).Replace("'", "''")+"' ", "exchangetrades_id='"+dsexport.Tables[2].Rows[i]["exchangetrades_id"].ToString()+"'");
         }
-            fn();
+            DownloadExportFile();
 
 
     }
@@ -210,7 +210,7 @@ public partial class management_TradechangeCLD : System.Web.UI.Page
         return string.Equals(Path.GetDirectoryName(fullPath), exportDir, StringComparison.OrdinalIgnoreCase);
     }
 
-    protected void fn()
+    protected void DownloadExportFile()
     {
         string filepath = Server.MapPath("..\\" + idfilepath);
         System.IO.FileInfo file = new System.IO.FileInfo(filepath);

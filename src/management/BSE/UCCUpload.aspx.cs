@@ -559,10 +559,10 @@ public partial class management_BSE_UCCUpload : System.Web.UI.Page, System.Web.U
             idfilename = dtFile.Rows[0][0].ToString();
             idfilepath = dtFile.Rows[0][1].ToString();
         }
-        fn();
+        DownloadExportFile();
     }
 
-    protected void fn()
+    protected void DownloadExportFile()
     {
         string filePath = Server.MapPath("..\\" + idfilepath);
         FileInfo file = new FileInfo(filePath);
