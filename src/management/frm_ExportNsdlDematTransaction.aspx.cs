@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Configuration;
-using System.Collections;
 using System.Web;
 using System.Web.Security;
 using System.Web.UI;
@@ -1826,101 +1825,98 @@ public partial class management_frm_ExportNsdlDematTransaction : System.Web.UI.P
         }
         ds.WriteXml(Server.MapPath(savepath));
         FileInfo toExport = new System.IO.FileInfo(Server.MapPath(savepath));
-        string aa;
+        string fileText;
         using (StreamReader sr = new StreamReader(toExport.ToString()))
         {
-            aa = sr.ReadToEnd();
-            aa = aa.Replace("<Table>", "");
-            aa = aa.Replace("<FileName>", "");
-            aa = aa.Replace("<Arf />", "");
-            aa = aa.Replace("</Table>", "");
-            aa = aa.Replace("</FileName>", "");
-            aa = aa.Replace("<NewDataSet>", "");
-            aa = aa.Replace("</NewDataSet>", "");
-            aa = aa.Replace("</Table1>", "");
-            aa = aa.Replace("<Table1>", "");
-            aa = aa.Replace("<?xml version=\"1.0\" standalone=\"yes\"?>", "");
-            aa = aa.Replace(Environment.NewLine, "");
-            aa = aa.Replace(" xml:space=\"preserve\"", "");
+            fileText = sr.ReadToEnd();
+            fileText = fileText.Replace("<Table>", "");
+            fileText = fileText.Replace("<FileName>", "");
+            fileText = fileText.Replace("<Arf />", "");
+            fileText = fileText.Replace("</Table>", "");
+            fileText = fileText.Replace("</FileName>", "");
+            fileText = fileText.Replace("<NewDataSet>", "");
+            fileText = fileText.Replace("</NewDataSet>", "");
+            fileText = fileText.Replace("</Table1>", "");
+            fileText = fileText.Replace("<Table1>", "");
+            fileText = fileText.Replace("<?xml version=\"1.0\" standalone=\"yes\"?>", "");
+            fileText = fileText.Replace(Environment.NewLine, "");
+            fileText = fileText.Replace(" xml:space=\"preserve\"", "");
         }
 
-        string[] splitValues = aa.Split(' ');
-        aa = "";
+        string[] splitValues = fileText.Split(' ');
+        fileText = "";
         for (int i = 0; i < splitValues.Length; i++)
         {
             if (splitValues[i].ToString() != "")
             {
                 if (i == 6)
                 {
-                    aa = aa + splitValues[i].ToString() + " ";
+                    fileText = fileText + splitValues[i].ToString() + " ";
                 }
                 else
                 {
-                    aa += splitValues[i].ToString();
+                    fileText += splitValues[i].ToString();
                 }
             }
         }
 
-        int y = aa.Length;
-        int cut = 0;
-        int cal = 0;
+        int textLength = fileText.Length;
+        int searchFrom = 0;
+        int searchCount = 0;
         int start = 0;
-        ArrayList arr = new System.Collections.ArrayList();
-        string fi = "";
-        while (cut <= y && start > -1)
+        string positions = "";
+        while (searchFrom <= textLength && start > -1)
         {
-            cal = y - cut;
-            start = aa.IndexOf("<TP>", cut, cal);
+            searchCount = textLength - searchFrom;
+            start = fileText.IndexOf("<TP>", searchFrom, searchCount);
             if (start == -1) break;
-            cut = start + 1;
-            fi += ',' + start.ToString();
+            searchFrom = start + 1;
+            positions += ',' + start.ToString();
         }
 
-        string sta = fi;
-        string[] m = sta.Split(',');
+        string[] tpPositions = positions.Split(',');
 
-        for (int i = m.Length - 1; i > 0; i--)
+        for (int i = tpPositions.Length - 1; i > 0; i--)
         {
-            aa = aa.Insert(Convert.ToInt32(m[i]), "\r\n");
+            fileText = fileText.Insert(Convert.ToInt32(tpPositions[i]), "\r\n");
         }
 
-        y = aa.Length;
-        cut = 0;
-        cal = 0;
+        textLength = fileText.Length;
+        searchFrom = 0;
+        searchCount = 0;
         start = 0;
-        fi = "";
-        while (cut <= y && start > -1)
+        positions = "";
+        while (searchFrom <= textLength && start > -1)
         {
-            cal = y - cut;
-            start = aa.IndexOf("></", cut, cal);
+            searchCount = textLength - searchFrom;
+            start = fileText.IndexOf("></", searchFrom, searchCount);
             if (start == -1) break;
-            cut = start + 1;
-            fi += ',' + start.ToString();
+            searchFrom = start + 1;
+            positions += ',' + start.ToString();
         }
 
-        string sta1 = fi;
-        string[] m1 = sta1.Split(',');
+        string[] emptyTagPositions = positions.Split(',');
 
-        for (int i = m1.Length - 1; i > 0; i--)
+        for (int i = emptyTagPositions.Length - 1; i > 0; i--)
         {
             String chkstrg = "";
             int replace = 0;
             while (chkstrg != "<")
             {
-                chkstrg = aa.Substring(Convert.ToInt32(m1[i]) - replace, 1);
+                chkstrg = fileText.Substring(Convert.ToInt32(emptyTagPositions[i]) - replace, 1);
                 replace++;
             }
-            if (aa.Substring(Convert.ToInt32(m1[i]) - (replace - 1), ((2 * (replace - 1)) + 3)) != "<Arf></Arf>")
+            if (fileText.Substring(Convert.ToInt32(emptyTagPositions[i]) - (replace - 1), ((2 * (replace - 1)) + 3)) != "<Arf></Arf>")
             {
-                aa = aa.Remove(Convert.ToInt32(m1[i]) - (replace - 1), ((2 * (replace - 1)) + 3));
+                fileText = fileText.Remove(Convert.ToInt32(emptyTagPositions[i]) - (replace - 1), ((2 * (replace - 1)) + 3));
             }
         }
-        aa = aa.Replace("\r\n", "\n");
+        fileText = fileText.Replace("\r\n", "\n");
 
-        aa = aa + "\n";
-        System.IO.StreamWriter sr1 = new StreamWriter(Server.MapPath(savepath));
-        sr1.Write(aa);
-        sr1.Close();
+        fileText = fileText + "\n";
+        System.IO.StreamWriter sw = new StreamWriter(Server.MapPath(savepath));
+        sw.Write(fileText);
+        sw.Close();
 
         ExportedFilePath = Server.MapPath(savepath);
         FileWritten = true;
