@@ -1607,9 +1607,9 @@ public partial class management_frm_ExportNsdlDematTransaction : System.Web.UI.P
             }
             Session["CheckCDSL"] = "F";
 
-            DataTable EBI = new DataTable();
-            EBI = oDBEngine.GetDataTable("select isnull(GlobalSettings_Value,0) from config_globalsettings where GlobalSettings_Name = 'GS_CDSLENCRYPTION' and  GlobalSettings_SegmentID=" + HttpContext.Current.Session["usersegid"].ToString());
-            if (EBI.Rows.Count > 0 && EBI.Rows[0][0].ToString() == "1" && !this.ViewState["EncryptDPId"].ToString().StartsWith("IN"))
+            DataTable dtEncryption = new DataTable();
+            dtEncryption = oDBEngine.GetDataTable("select isnull(GlobalSettings_Value,0) from config_globalsettings where GlobalSettings_Name = 'GS_CDSLENCRYPTION' and  GlobalSettings_SegmentID=" + HttpContext.Current.Session["usersegid"].ToString());
+            if (dtEncryption.Rows.Count > 0 && dtEncryption.Rows[0][0].ToString() == "1" && !this.ViewState["EncryptDPId"].ToString().StartsWith("IN"))
             {
                 Session["CheckCDSL"] = "T";
                 ExportedFileName = EncryptFilefor_CDSL(ExportedFileName);
@@ -1652,8 +1652,7 @@ public partial class management_frm_ExportNsdlDematTransaction : System.Web.UI.P
 
     protected void SaveFile(string ExportedFilePath)
     {
-        string filepath = ExportedFilePath;
-        System.IO.FileInfo toDownload = new System.IO.FileInfo(filepath);
+        System.IO.FileInfo toDownload = new System.IO.FileInfo(ExportedFilePath);
         string FileName = string.Empty;
 
         if (!ExportedFilePath.Contains(".enc."))
@@ -1935,9 +1934,9 @@ public partial class management_frm_ExportNsdlDematTransaction : System.Web.UI.P
         Session["CheckCDSL"] = "F";
         if (type == "CDAS")
         {
-            DataTable EBI = new DataTable();
-            EBI = oDBEngine.GetDataTable("select isnull(GlobalSettings_Value,0) from config_globalsettings where GlobalSettings_Name = 'GS_CDSLENCRYPTION' and  GlobalSettings_SegmentID=" + HttpContext.Current.Session["usersegid"].ToString());
-            if (EBI.Rows.Count > 0 && EBI.Rows[0][0].ToString() == "1")
+            DataTable dtEncryption = new DataTable();
+            dtEncryption = oDBEngine.GetDataTable("select isnull(GlobalSettings_Value,0) from config_globalsettings where GlobalSettings_Name = 'GS_CDSLENCRYPTION' and  GlobalSettings_SegmentID=" + HttpContext.Current.Session["usersegid"].ToString());
+            if (dtEncryption.Rows.Count > 0 && dtEncryption.Rows[0][0].ToString() == "1")
             {
                 if (this.ViewState["EncryptDPId"].ToString().StartsWith("IN"))
                 {
@@ -1978,8 +1977,7 @@ public partial class management_frm_ExportNsdlDematTransaction : System.Web.UI.P
     }
     protected void SaveFileCDSL(string ExportedFilePath)
     {
-        string filepath = ExportedFilePath;
-        System.IO.FileInfo toDownload = new System.IO.FileInfo(filepath);
+        System.IO.FileInfo toDownload = new System.IO.FileInfo(ExportedFilePath);
         string FileName = string.Empty;
 
         if (toDownload.Exists)
