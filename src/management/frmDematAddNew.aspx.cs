@@ -1,14 +1,12 @@
 using System;
 using System.Configuration;
 using System.Data;
-using System.Configuration;
 using System.Web;
 using System.Web.Security;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using System.Data;
 
 public partial class management_frmDematAddNew : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
 {
@@ -45,8 +43,7 @@ public partial class management_frmDematAddNew : System.Web.UI.Page, System.Web.
         {
             AccID = Request.QueryString["ac"].ToString();
             String sess = HttpContext.Current.Session["LastFinYear"].ToString();
-            string s = sess;
-            string[] words = s.Split('-');
+            string[] words = sess.Split('-');
             String Year;
             Year = words[0].ToString();
             StockDate = Year + "-04-01 00:00:00.000";
