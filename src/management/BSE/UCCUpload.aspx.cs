@@ -66,8 +66,8 @@ public partial class management_BSE_UCCUpload : System.Web.UI.Page, System.Web.U
         if (!IsPostBack)
         {
             ClientScript.RegisterStartupScript(typeof(Page), "Today", "<script>PageLoad();</script>");
-            txtFromDate.Value = Convert.ToDateTime(DateTime.Today);
-            txtAgreDate.Value = Convert.ToDateTime(DateTime.Today);
+            txtFromDate.Value = DateTime.Today;
+            txtAgreDate.Value = DateTime.Today;
         }
     }
 
