@@ -476,26 +476,24 @@ public class management_frmFundFilesFO : System.Web.UI.Page, System.Web.SessionS
                                 strLine = line.ToString().Trim();
 
                                 string DateString = "";
+                                string day = "";
                                 string month = "";
-                                string date = "";
                                 string year = "";
-                                string CapTransAmt = "";
+                                string FormattedDate = "";
 
                                 if (strLine.Contains("1437"))
                                 {
-                                    string strArrlst = strLine;
-                                    string[] Splitarray;
-                                    Splitarray = strArrlst.Split(',');
+                                    string[] Splitarray = strLine.Split(',');
 
 
                                     DateString = Splitarray[0].Substring(0, 8).ToString();
-                                    month = DateString.Substring(0, 2);
-                                    date = DateString.Substring(2, 2);
+                                    day = DateString.Substring(0, 2);
+                                    month = DateString.Substring(2, 2);
                                     year = DateString.Substring(4, 4);
-                                    DateTime dtinRightFormat = Convert.ToDateTime(year + '-' + date + '-' + month);
-                                    CapTransAmt = dtinRightFormat.ToString("dd-MMM-yyyy");
+                                    DateTime dtinRightFormat = Convert.ToDateTime(year + '-' + month + '-' + day);
+                                    FormattedDate = dtinRightFormat.ToString("dd-MMM-yyyy");
 
-                                    strLine = CapTransAmt + ",,"
+                                    strLine = FormattedDate + ",,"
                                             + Splitarray[0].Substring(8, 6).ToString() + ","
                                             + Splitarray[1].ToString() + ","
                                             + Splitarray[6].ToString() + ",0.00";
