@@ -78,10 +78,10 @@ public partial class management_Frm_INEXTRADES : System.Web.UI.Page, System.Web.
             UploadPath = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
 
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
-            FileInfo fileVar = new FileInfo(@UploadPath);
+            FileInfo fileVar = new FileInfo(UploadPath);
             savecsvpath = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
            
-            FFIXCSV = new FileInfo(@UploadPath);
+            FFIXCSV = new FileInfo(UploadPath);
             string[] strSplitArr = new string[8];
             string SPName = string.Empty;
 
